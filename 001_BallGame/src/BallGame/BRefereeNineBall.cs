@@ -343,7 +343,7 @@ namespace BallGame
                 }
 
                 foreach (BPlayer p in controller.playerList)
-                    ((p as BPlayerNineBall).targetBalls = nextSet);
+                    (p as BPlayerNineBall).targetBalls = nextSet;
                 // After this the break rules stop applying.
                 breakShot = false;
 
