@@ -2,11 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using PGDev;
 using DalviLin;
-using PGXml;
-using PGUi;
-using X = PGXml.XUtil;
 
 public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 	private enum DragState {idle, drag, coast};

@@ -451,7 +451,7 @@ public class RDoc : MonoBehaviour {
 
         float emSize = 0;
         foreach(var top in table.columnTops) {
-            if(top.type == XmlDoc.ColumnTop.Type.em) {
+            if(top.type == XmlDoc.ColumnTop.Type.absolute) {
                 emSize += top.size * baseLineHeight;
             }
         }
@@ -464,7 +464,7 @@ public class RDoc : MonoBehaviour {
             float totalSize = 0;
             var col = 0;
             foreach(var x in table.columnTops) {
-                float size = x.type != XmlDoc.ColumnTop.Type.em ? x.size : 1f;
+                float size = x.type != XmlDoc.ColumnTop.Type.absolute ? x.size : 1f;
                 sizes[col++] = size;
                 totalSize += size;
             }
@@ -481,7 +481,7 @@ public class RDoc : MonoBehaviour {
             }
             for(var i = 0; i < numCols; i++) {
                 var top = table.columnTops[i];
-                if(top.type == XmlDoc.ColumnTop.Type.em) {
+                if(top.type == XmlDoc.ColumnTop.Type.absolute) {
                     sizes[i] = top.size * baseLineHeight;
                 }
                 else {

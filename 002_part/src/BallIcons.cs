@@ -98,29 +98,29 @@ public class BallIcons {
     /// </summary>
     internal Sprite get(BallGame.BBallType nextBall) {
         switch( nextBall ) {
-            case BallGame.BBallType.BLACK: return black;
-            case BallGame.BBallType.RED: return red;
-            case BallGame.BBallType.PINK: return pink;
-            case BallGame.BBallType.BLUE: return blue;
-            case BallGame.BBallType.GREEN: return green;
-            case BallGame.BBallType.YELLOW: return yellow;
-            case BallGame.BBallType.BROWN: return brown;
-            case BallGame.BBallType.CUE: return cue;
-            case BallGame.BBallType.POOL1: return one;
-            case BallGame.BBallType.POOL2: return two;
-            case BallGame.BBallType.POOL3: return three;
-            case BallGame.BBallType.POOL4: return four;
-            case BallGame.BBallType.POOL5: return five;
-            case BallGame.BBallType.POOL6: return six;
-            case BallGame.BBallType.POOL7: return seven;
-            case BallGame.BBallType.POOL8: return eight;
-            case BallGame.BBallType.POOL9: return nine;
-            case BallGame.BBallType.POOL10: return ten;
-            case BallGame.BBallType.POOL11: return eleven;
-            case BallGame.BBallType.POOL12: return twelve;
-            case BallGame.BBallType.POOL13: return thirteen;
-            case BallGame.BBallType.POOL14: return fourteen;
-            case BallGame.BBallType.POOL15: return fifteen;
+            case BallGame.BBallType.black: return black;
+            case BallGame.BBallType.red: return red;
+            case BallGame.BBallType.pink: return pink;
+            case BallGame.BBallType.blue: return blue;
+            case BallGame.BBallType.green: return green;
+            case BallGame.BBallType.yellow: return yellow;
+            case BallGame.BBallType.brown: return brown;
+            case BallGame.BBallType.cue: return cue;
+            case BallGame.BBallType.pool1: return one;
+            case BallGame.BBallType.pool2: return two;
+            case BallGame.BBallType.pool3: return three;
+            case BallGame.BBallType.pool4: return four;
+            case BallGame.BBallType.pool5: return five;
+            case BallGame.BBallType.pool6: return six;
+            case BallGame.BBallType.pool7: return seven;
+            case BallGame.BBallType.pool8: return eight;
+            case BallGame.BBallType.pool9: return nine;
+            case BallGame.BBallType.pool10: return ten;
+            case BallGame.BBallType.pool11: return eleven;
+            case BallGame.BBallType.pool12: return twelve;
+            case BallGame.BBallType.pool13: return thirteen;
+            case BallGame.BBallType.pool14: return fourteen;
+            case BallGame.BBallType.pool15: return fifteen;
         }
 
         return other;

@@ -77,7 +77,7 @@ public class DemoGame : MonoBehaviour {
         game.playerList.Add( player );
 
         // Uses a fixed seed, so each game type plays the same way every cycle.
-        controller = new BallGame.BController(game, 123, Main.getStadiumCameras(), BallGame.BSim.Type.CONTINUOUS,false);
+        controller = new BallGame.BController(game, 123, Main.getStadiumCameras(), BallGame.BSim.Type.basic,false);
         controller.setMessageDelay(0.0f);
         renderGame.setGame( controller );
     }

@@ -315,7 +315,7 @@ public class FStateGame : FState
         var cameraFocus = guiGame.cameraFocus.GetComponent<RectTransform>();
         // The camera viewport and the screen size given to the controller come from the
         // cameraFocus rect each frame, so aiming and picking match the visible play area.
-        Util.getRange(cameraFocus, ref top, ref bottom);
+        Util.getRange(cameraFocus, out top, out bottom);
         Rect rect = new Rect(top.x, top.y, bottom.x - top.x, bottom.y - top.y);
         if( this.enableDebugText)
         {
@@ -435,7 +435,7 @@ public class FStateGame : FState
         guiGame.shotInfoDisplay.setPower(input.power);
         guiGame.shotInfoDisplay.setSpin(input.spinStrength, input.spinAngle);
         guiGame.shotInfoDisplay.setType(input.shotType);
-        guiGame.shotInfoDisplay.spinDirection.setGrayedOut(input.shotType != (int)BShotType.draw);
+        guiGame.shotInfoDisplay.spinDirection.setGrayedOut(input.shotType != (int)BShotType.masse);
     }
 
     void updatePopups()
@@ -702,7 +702,7 @@ public class FStateGame : FState
         viewTilt = Mathf.Clamp(viewTilt, getConstants().minCueTilt * Mathf.Deg2Rad,
             getConstants().maxCueTilt * Mathf.Deg2Rad);
 
-        if (controller.getSimType() == BSim.Type.advance)
+        if (controller.getSimType() == BSim.Type.spin)
         {
             TweakPanel tweakPanel = guiGame.tweakPanel.gameObject.GetComponent<TweakPanel>();
             input.spinAngle = tweakPanel.directionTool.getAngle();
@@ -714,7 +714,7 @@ public class FStateGame : FState
         {
             input.spinAngle = 0.0f;
             input.spinStrength = 0.0f;
-            input.shotType = (int)BShotType.normal;
+            input.shotType = (int)BShotType.straight;
             input.power = guiGame.basicPowerSlider.value;
         }
         // Power is squared, so a slider at 0.5 gives 0.25, for finer control at low power.
@@ -730,7 +730,7 @@ public class FStateGame : FState
         input.zoom = zoom;
 
         input.targetLineOn = guiGame.lineButton.isOn();
-        input.renderType = guiGame.billboardButton.isOn() ? (int)BRenderType.billboard : (int)BRenderType.ball;
+        input.renderType = guiGame.billboardButton.isOn() ? (int)BRenderType.billboard : (int)BRenderType.mesh;
         input.changeCamera = guiInput.changeCamera;
         // Requestor buttons are passed to the controller only while one of its popups is shown, so
         // the exit requestor's buttons never reach it.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using ColorBlend;
 using BallGame;
 using DalviLin;
 

@@ -3,12 +3,10 @@ using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ColorBlend;
 
 using DalviLin;
 using UiStuff;
 using BallGame;
-using PGSound;
 
 public class Main : MonoBehaviour { 
 #region fields

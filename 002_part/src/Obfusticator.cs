@@ -137,12 +137,12 @@ public class Options {
   }
 
   /// <summary>
-  /// 0 selects bsim; every other value selects bulletsim.
+  /// 0 selects basic; every other value selects spin.
   /// </summary>
   internal BallGame.BSim.Type getSimType() {
     switch (simType) {
-    case 0: return BallGame.BSim.Type.bsim;    
-    default: return BallGame.BSim.Type.bulletsim;
+    case 0: return BallGame.BSim.Type.basic;    
+    default: return BallGame.BSim.Type.spin;
     }
   }
 
