@@ -29,7 +29,8 @@ public class RenderGame : MonoBehaviour {
     List<RenderBall> balls = new List<RenderBall>();
     List<GameObject> collisions = new List<GameObject>();
     List<float> collisionAge = new List<float>();
-    GameObject table;
+    // everything made for the game, destroyed when it ends
+    List<GameObject> made = new List<GameObject>();
     float strikeTime;
 
     internal void setGame(BController _controller) {
@@ -37,25 +38,26 @@ public class RenderGame : MonoBehaviour {
         controller = _controller;
         GameObject tableMesh = Main.getTableMesh(controller.game.getDescGame().meshName);
         if (tableMesh != null) {
-            table = Instantiate(tableMesh);
-            table.transform.SetParent(transform);
+            GameObject table = Instantiate(tableMesh, transform);
             table.enableTree(true);
+            made.Add(table);
         }
         float radius = controller.game.getBallRadius();
         foreach (BRenderBall renderBall in controller.game.getRenderBalls()) {
-            GameObject go = Instantiate(ballPrefab.gameObject);
-            go.transform.SetParent(transform);
+            GameObject go = Instantiate(ballPrefab.gameObject, transform);
             go.name = renderBall.desc.type.ToString();
             go.transform.localScale = new Vector3(radius, radius, radius);
             RenderBall rb = go.GetComponent<RenderBall>();
+            made.Add(go);
+            made.Add(rb.pathParticles.gameObject);
             rb.setRenderBall(renderBall);
             rb.setTrailColor(renderBall.desc.trailColor);
             rb.setShadow(lightPos, Vector3.zero, new Vector3(0f, 0f, 1f), 0.001f);
             foreach (BallBillboard billboard in billboards) {
                 if (billboard.ballType == renderBall.desc.type) {
-                    GameObject board = Instantiate(billboard.prefab);
-                    board.transform.SetParent(transform);
+                    GameObject board = Instantiate(billboard.prefab, transform);
                     board.transform.localScale = go.transform.localScale * 2f;
+                    made.Add(board);
                     rb.setBillboard(board);
                     rb.setTrailColor(billboard.trailColor);
                 }
@@ -68,19 +70,13 @@ public class RenderGame : MonoBehaviour {
 
     internal void endGame() {
         controller = null;
-        foreach (RenderBall rb in balls) {
-            Destroy(rb.gameObject);
-        }
-        balls.Clear();
-        foreach (GameObject go in collisions) {
+        foreach (GameObject go in made) {
             Destroy(go);
         }
+        made.Clear();
+        balls.Clear();
         collisions.Clear();
         collisionAge.Clear();
-        if (table != null) {
-            Destroy(table);
-            table = null;
-        }
         cue.SetActive(false);
         cueBallPath.gameObject.SetActive(false);
     }
@@ -136,9 +132,8 @@ public class RenderGame : MonoBehaviour {
         foreach (BEffect effect in controller.takeParticleEvents()) {
             BEffectBallBallCollision collision = effect as BEffectBallBallCollision;
             if (collision != null) {
-                GameObject go = Instantiate(collisionPrefab.gameObject);
-                go.transform.SetParent(transform);
-                go.SetActive(true);
+                GameObject go = Instantiate(collisionPrefab.gameObject, transform);
+                made.Add(go);
                 go.GetComponent<RenderCollision>().launch(collision);
                 collisions.Add(go);
                 collisionAge.Add(0f);
@@ -148,6 +143,7 @@ public class RenderGame : MonoBehaviour {
             collisionAge[i] += Time.deltaTime;
             if (collisionAge[i] > collisionLife) {
                 Destroy(collisions[i]);
+                made.Remove(collisions[i]);
                 collisions.RemoveAt(i);
                 collisionAge.RemoveAt(i);
             }

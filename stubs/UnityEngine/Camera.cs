@@ -24,6 +24,28 @@ namespace UnityEngine
 		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect { get { Rect r = pixelRect; return r.height == 0f ? 1f : r.width / r.height; } }
 
+		/// <summary>
+		/// The screen pixel where a point of the world is seen, and its distance in front of the camera.
+		/// </summary>
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Rect r = pixelRect;
+			Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			float nx, ny;
+			if (orthographic)
+			{
+				nx = p.x / (orthographicSize * aspect);
+				ny = p.y / orthographicSize;
+			}
+			else
+			{
+				float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+				nx = p.z == 0f ? 0f : p.x / (p.z * tan * aspect);
+				ny = p.z == 0f ? 0f : p.y / (p.z * tan);
+			}
+			return new Vector3(r.x + (nx + 1f) * 0.5f * r.width, r.y + (ny + 1f) * 0.5f * r.height, p.z);
+		}
+
 		public Ray ScreenPointToRay(Vector3 pos)
 		{
 			Rect r = pixelRect;

@@ -62,6 +62,15 @@ namespace UnityEngine
 			scrollWheel = amount;
 		}
 
+		internal static void reset()
+		{
+			mousePosition = Vector3.zero;
+			mouseNow = mouseBefore = false;
+			keysNow.Clear();
+			keysBefore.Clear();
+			scrollWheel = 0f;
+		}
+
 		// after a frame the current state becomes the previous one, so that Down and Up last a frame
 		internal static void endFrame()
 		{

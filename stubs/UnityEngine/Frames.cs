@@ -22,6 +22,15 @@ namespace UnityEngine
 			Scene.endLoad();
 		}
 
+		// destroys every object of the scene, and lets go of the input
+		public static void unload()
+		{
+			foreach (var root in Scene.roots.ToArray()) Scene.destroy(root);
+			Scene.behaviours.Clear();
+			Input.reset();
+			pressed = null;
+		}
+
 		public static GameObject[] roots()
 		{
 			return Scene.roots.ToArray();

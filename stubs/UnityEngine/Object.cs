@@ -38,12 +38,18 @@ namespace UnityEngine
 		/// </summary>
 		public static Object Instantiate(Object original)
 		{
-			return Scene.instantiate(original);
+			return Scene.instantiate(original, null);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Scene.instantiate(original);
+			return (T)Scene.instantiate(original, null);
+		}
+
+		// the copy is made a child of parent before it wakes
+		public static T Instantiate<T>(T original, Transform parent) where T : Object
+		{
+			return (T)Scene.instantiate(original, parent);
 		}
 
 		// destroys at the end of the frame

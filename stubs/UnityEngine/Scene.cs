@@ -94,9 +94,9 @@ namespace UnityEngine
 			propagate(go, !wasActive);
 		}
 
+		// the object whose activity changed, then those below it that are themselves active
 		static void propagate(GameObject go, bool nowActive)
 		{
-			if (!go.activeSelf) return;
 			foreach (var c in go.components.ToArray())
 			{
 				var b = c as MonoBehaviour;
@@ -106,7 +106,7 @@ namespace UnityEngine
 			}
 			foreach (Transform child in go.transform)
 			{
-				propagate(child.gameObject, nowActive);
+				if (child.gameObject.activeSelf) propagate(child.gameObject, nowActive);
 			}
 		}
 
@@ -119,11 +119,19 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// One frame of the scripts: Start where it is due, FixedUpdate at the fixed step, Update,
+		/// One frame of the scripts: Start of those that have become live, FixedUpdate at the fixed step, Update,
 		/// LateUpdate, then the destruction of what Destroy named.
 		/// </summary>
 		internal static void runFrame(int fixedSteps)
 		{
+			foreach (var b in behaviours.ToArray())
+			{
+				if (b.awoken && !b.started && isLive(b))
+				{
+					b.started = true;
+					send(b, "Start");
+				}
+			}
 			for (int i = 0; i < fixedSteps; i++) callAll("FixedUpdate");
 			callAll("Update");
 			callAll("LateUpdate");
@@ -131,18 +139,12 @@ namespace UnityEngine
 			toDestroy.Clear();
 		}
 
+		// a behaviour gets the frame's messages once its Start has run
 		static void callAll(string message)
 		{
 			foreach (var b in behaviours.ToArray())
 			{
-				if (!b.awoken || !isLive(b)) continue;
-				if (!b.started)
-				{
-					b.started = true;
-					send(b, "Start");
-					if (!isLive(b)) continue;
-				}
-				send(b, message);
+				if (b.started && isLive(b)) send(b, message);
 			}
 		}
 
@@ -184,7 +186,7 @@ namespace UnityEngine
 			foreach (Transform child in go.transform) markDestroyed(child.gameObject);
 		}
 
-		internal static Object instantiate(Object original)
+		internal static Object instantiate(Object original, Transform parent)
 		{
 			var source = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>();
@@ -196,8 +198,15 @@ namespace UnityEngine
 				if (pair.Key is Component) copyFields(pair.Key, pair.Value, map);
 			}
 			copy.name = source.name + "(Clone)";
-			copy.transform.localPosition = source.transform.position;
-			copy.transform.localRotation = source.transform.rotation;
+			if (parent != null)
+			{
+				copy.transform.SetParent(parent, false);
+			}
+			else
+			{
+				copy.transform.localPosition = source.transform.position;
+				copy.transform.localRotation = source.transform.rotation;
+			}
 			loading = wasLoading;
 			if (!loading && copy.activeInHierarchy) propagate(copy, true);
 			return (Object)map[original];
