@@ -324,6 +324,8 @@ namespace Example
 			var stateGame = state<FStateGame>("stateGame");
 			_main.stateGame = stateGame;
 			stateGame.renderGame = _renderGame;
+			// a drag across the play area turns the view about once round
+			stateGame.rotateSpeed = 0.01f;
 			stateGame.ballBallSnd = add<AudioSource>("ballBall", stateGame.transform);
 			stateGame.cueBallSnd = add<AudioSource>("cueBall", stateGame.transform);
 			stateGame.ballPocketSnd = add<AudioSource>("ballPocket", stateGame.transform);

@@ -96,9 +96,10 @@ namespace Example
 			info.typeImage = image("shotType", info.transform, 40f, 0f, 70f, 30f);
 			info.typeSprites = new[] { sprite("straight"), sprite("masse") };
 			gui.shotInfoDisplay = info;
-			gui.basicPanel = rect("basicPanel", side, 0f, 300f, 200f, 390f);
-			gui.basicPowerSlider = slider("basicPower", gui.basicPanel, 0f, 0f, 200f, 60f);
+			// the basic game's panel covers the power slider of the game with spin
 			gui.powerSlider = slider("power", side, 0f, 300f, 200f, 360f);
+			gui.basicPanel = rect("basicPanel", side, 0f, 300f, 200f, 360f);
+			gui.basicPowerSlider = slider("basicPower", gui.basicPanel, 0f, 0f, 200f, 60f);
 			gui.tweakPanel = rect("spinPanel", side, 0f, 0f, 200f, 290f);
 			var tweak = gui.tweakPanel.gameObject.AddComponent<TweakPanel>();
 			tweak.directionTool = directionTool("spinDial", gui.tweakPanel, 0f, 90f, 200f, 290f);

@@ -35,23 +35,25 @@ namespace Game.Tests
 			return list.ToArray();
 		}
 
+		/// <summary>
+		/// A match drawn by a RenderGame of the game's scene, which strikes the cue when the game asks.
+		/// </summary>
 		internal static BController controller(BDescGame _game, bool _ai0, bool _ai1)
 		{
-			new Words("english");
+			var start = new Start();
 			var desc = new BDescController { game = _game, playerList = new List<BDescPlayer>() };
 			desc.playerList.Add(new BDescPlayer { name = "Ann", ai = _ai0, id = 0, skillLevel = 50 });
 			desc.playerList.Add(new BDescPlayer { name = "Bob", ai = _ai1, id = 1, skillLevel = 50 });
-			return new BController(desc, 7, new List<XTransform> { new XTransform() }, BSim.Type.basic, false);
+			var match = new BController(desc, 7, new List<XTransform> { new XTransform() }, BSim.Type.basic, false);
+			Object.Instantiate(start.main.stateGame.renderGame).setGame(match);
+			return match;
 		}
 
-		// a frame as DemoGame runs it; the cue strike stands in for the renderer's
+		// a frame as DemoGame runs it
 		static void frame(BController _controller)
 		{
 			_controller.update(1f / 30f);
-			if (_controller.game.doShootAnim())
-			{
-				_controller.game.onCueAnimationFinished();
-			}
+			Frames.step();
 		}
 
 		[Theory]
@@ -100,10 +102,15 @@ namespace Game.Tests
 			shot.shoot = true;
 			match.setHumanInput(shot);
 			frame(match);
-			Assert.True(match.areBallMoving());
 			var rest = new BInput();
 			rest.reset();
 			match.setHumanInput(rest);
+			// the renderer strikes once the cue's stroke is over
+			for (int i = 0; i < 30 && !match.areBallMoving(); i++)
+			{
+				frame(match);
+			}
+			Assert.True(match.areBallMoving());
 			for (int i = 0; i < 30 * 20 && match.areBallMoving(); i++)
 			{
 				frame(match);
