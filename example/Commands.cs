@@ -146,10 +146,12 @@ namespace Example
 				rt.GetWorldCorners(corners);
 				return (corners[0] + corners[2]) * 0.5f;
 			}
+			var renderer = go.GetComponent<Renderer>();
+			Vector3 middle = renderer != null ? renderer.bounds.center : go.transform.position;
 			foreach (var camera in all<Camera>())
 			{
 				if (!camera.enabled) continue;
-				Vector3 p = camera.WorldToScreenPoint(go.transform.position);
+				Vector3 p = camera.WorldToScreenPoint(middle);
 				if (p.z > 0f && camera.pixelRect.Contains(p)) return p;
 			}
 			throw new ArgumentException("nothing shows " + _what);
@@ -164,19 +166,22 @@ namespace Example
 			{
 				if (t.gameObject.name == first) { go = t.gameObject; break; }
 			}
-			Text shown = null;
+			Component shown = null;
+			var texts = new List<(Component, string)>();
+			foreach (var t in all<Text>()) texts.Add((t, t.text));
+			foreach (var t in all<TextMesh>()) texts.Add((t, t.text));
 			if (go == null)
 			{
-				foreach (var t in all<Text>())
+				foreach (var t in texts)
 				{
-					if (t.text.Trim() == first) { shown = t; break; }
+					if (t.Item2.Trim() == first) { shown = t.Item1; break; }
 				}
 			}
 			if (go == null && shown == null)
 			{
-				foreach (var t in all<Text>())
+				foreach (var t in texts)
 				{
-					if (t.text.IndexOf(first, StringComparison.OrdinalIgnoreCase) >= 0) { shown = t; break; }
+					if (t.Item2.IndexOf(first, StringComparison.OrdinalIgnoreCase) >= 0) { shown = t.Item1; break; }
 				}
 			}
 			if (shown != null) go = slash < 0 ? shown.gameObject : shown.transform.parent.gameObject;

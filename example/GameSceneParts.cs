@@ -36,15 +36,17 @@ namespace Example
 			help.theme = new ModeDoc.Theme { bodyBack = "docBack" };
 			help.myCamera = add<Camera>("camera", help.transform);
 			help.backdrop = model("backdrop", help.transform, box(0.5f), Color.white);
+			// the document's title is set as it loads, before the viewer's own user interface shows
+			help.titleFrame = rect("helpTitle", _canvas, 0f, 640f, width, height).gameObject;
+			label(help.titleFrame.transform, "").gameObject.AddComponent<UiTextSizer>().size = UiTextSizer.Size.title;
 			var root = fill("help", _canvas);
 			root.gameObject.SetActive(false);
 			help.rootUi = root.gameObject;
-			help.titleFrame = rect("titleFrame", root, 0f, 640f, width, height).gameObject;
-			label(help.titleFrame.transform, "");
 			help.displayArea = rect("displayArea", root, 100f, 100f, 1180f, 630f);
 			help.scrollBar = rect("scrollBar", root, 1200f, 100f, 1260f, 630f).gameObject.AddComponent<Scrollbar>();
-			help.scrollBar.direction = Scrollbar.Direction.BottomToTop;
-			rect("handle", help.scrollBar.transform, 0f, 0f, 60f, 60f).gameObject.AddComponent<UiSquareHandle>();
+			help.scrollBar.direction = Scrollbar.Direction.TopToBottom;
+			rect("handle", help.scrollBar.transform, 0f, 0f, 60f, 60f);
+			help.scrollBar.gameObject.AddComponent<UiSquareHandle>();
 			help.done = button("done", root, 100f, 10f, 350f, 90f, "OK");
 			help.fontDown = button("fontDown", root, 400f, 10f, 550f, 90f, "A-");
 			help.fontUp = button("fontUp", root, 600f, 10f, 750f, 90f, "A+");
