@@ -419,7 +419,7 @@ public class FStateGame : FState
             var captionText = guiGame.CpuThinkingMessage.GetComponentInChildren<UnityEngine.UI.Text>();
             if(captionText != null)
             {
-                var opponentName = controller.getPlayer(1).desc.name;
+                var opponentName = controller.getPlayer(controller.getPlayer(0).desc.ai ? 0 : 1).desc.name;
                 captionText.text = Words.get("CPU_THINKING").Replace("#1", opponentName);
             }
             else

@@ -408,6 +408,7 @@ public class Main : MonoBehaviour {
                         setState(stateProfileEdit);
                         break;
                     case FStateMenu.ExitCode.profileNew:
+                        stateProfileNew.canCancel = true;
                         setState(stateProfileNew);
                         break;
                     case FStateMenu.ExitCode.profileSelect:
@@ -451,7 +452,9 @@ public class Main : MonoBehaviour {
 				{
 					Tournament tour = playerProfile.tournament;
 					PlayerProfile.TournamentRecord record = playerProfile.tourRecord[head.rules];
-					record.number++;
+					// a tournament counts once, at its first match
+					if(tour.iRound == 0)
+						record.number++;
 					// A negative winner id ends the tournament; the stage is found from the rounds
 					// left: 2 is the final, 3 the semi, anything else the quarter.
 					if(head.winnerId<0)				// ended in a draw! - awk
@@ -510,6 +513,7 @@ public class Main : MonoBehaviour {
 				}
 				else
 				{
+					saveProfile();
 					setState(stateMenu);
 				}
 			}

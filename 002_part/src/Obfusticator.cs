@@ -78,7 +78,7 @@ public class Options {
   /// </summary>
   public void fix() {
     graphicsQuality = Mathf.Clamp(graphicsQuality, 0, QualitySettings.names.Length - 1);
-    crowdDensity = Mathf.Clamp(crowdDensity, 0, crowdDensityValues.Length);
+    crowdDensity = Mathf.Clamp(crowdDensity, 0, crowdDensityValues.Length - 1);
     timeScale = Mathf.Clamp(timeScale, 0, timeScaleValues.Length - 1);
     debugLevel = Mathf.Clamp(debugLevel, 0, debugCount - 1);
     fontScale = Mathf.Clamp(fontScale, 0, fontScaleValues.Length - 1);

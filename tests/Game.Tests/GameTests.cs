@@ -154,6 +154,8 @@ namespace Game.Tests
 			Assert.Contains("Text: Play", start.run("click Game abandoned", "wait 3", "show"));
 			Assert.Equal(1, global::Main.playerProfile.gamesPlayed);
 			Assert.Equal(0, global::Main.playerProfile.gamesWon);
+			new Start(start.data);
+			Assert.Equal(1, global::Main.playerProfile.gamesPlayed);
 		}
 
 		[Fact]

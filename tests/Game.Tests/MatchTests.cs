@@ -8,7 +8,7 @@ namespace Game.Tests
 {
 	public class MatchTests
 	{
-		static (string, Vector2)[] balls(int _rules)
+		internal static (string, Vector2)[] balls(int _rules)
 		{
 			var list = new List<(string, Vector2)> { ("cue", new Vector2(0f, 0.7f)) };
 			switch (_rules)
@@ -50,7 +50,7 @@ namespace Game.Tests
 		}
 
 		// a frame as DemoGame runs it
-		static void frame(BController _controller)
+		internal static void frame(BController _controller)
 		{
 			_controller.update(1f / 30f);
 			Frames.step();

@@ -54,6 +54,9 @@ namespace Game.Tests
 			start.run("type name Alice Jones", "click OK");
 			Assert.Contains("<name>Alice Jones</name>", File.ReadAllText(Path.Combine(start.data, "profiles", "1")));
 
+			Assert.Contains("profileNew/cancel/Text: Cancel", start.run("click Profile", "click New", "show"));
+			start.run("click Cancel", "wait 2");
+			Assert.False(File.Exists(Path.Combine(start.data, "profiles", "2")));
 			start.run("click Profile", "click New", "type longName Bob Brown", "type shortName Bob", "click OK", "wait 2");
 			Assert.Contains("<name>Bob Brown</name>", File.ReadAllText(Path.Combine(start.data, "profiles", "2")));
 

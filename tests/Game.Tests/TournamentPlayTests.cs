@@ -59,6 +59,7 @@ namespace Game.Tests
 			Assert.Contains("win/information: You went out in the semi-final.", over);
 			Assert.Contains("Text: Play", start.run("click tournament over", "wait 3", "show"));
 			var record = global::Main.playerProfile.tourRecord[BRules.nineBall];
+			Assert.Equal(1, record.number);
 			Assert.Equal(1, record.semi);
 			Assert.Null(global::Main.playerProfile.tournament);
 		}

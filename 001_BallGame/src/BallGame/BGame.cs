@@ -311,6 +311,7 @@ internal BSim pathSim;
 				}
 			}
 			if(pocketBall != null) {
+				pocketBall.pocket.ballList.Remove(pocketBall);
 				pocketBall.pocket = null;
 				ballsInPockets.Remove(pocketBall);
 				ballsOnTable.Add(pocketBall);
@@ -786,6 +787,9 @@ internal BSim pathSim;
 			ballsInPockets.Add(_ball);
 		}
 		_ball.pocket = _pocket;
+		if(!_pocket.ballList.Contains(_ball)) {
+			_pocket.ballList.Add(_ball);
+		}
 		BSphere sphere = sim.masterBalls[_ball.index];
 		Vector2 start = sphere.pos;
 		_ball.exit.done = false;

@@ -32,7 +32,7 @@ namespace BallGame
             foreach (BBallType[] list in typelist)
             {
                 foreach (BSphere b in _sim.tableBalls)
-                    if (BSim.isBallOnList(b.slot.descBall.type, list))
+                    if (BSim.isBallOnList(b.type, list))
                         return list;
             }
             // Reached only when no numbered ball remains on the table.

@@ -152,7 +152,7 @@ namespace BallGame
         {
             BEffectBallBallCollision effect = new BEffectBallBallCollision();
             effect.a = _event.ball0.type;
-            effect.b = _event.ball0.type;
+            effect.b = _event.ball1.type;
             controller.addParticleEvent(effect);
 
             effect.transform.p = (_event.ball0.pos + _event.ball1.pos) * 0.5f;

@@ -363,10 +363,9 @@ namespace BallGame
                             // if it isn't then it is a foul...
                             for (int i = 0; i < (pocketedBalls.Count - 1); ++i)
                             {
-                                // Adjacent comparison: any two different types in the list, such
-                                // as stripe then spot, make a foul. The cue ball was already ruled
-                                // out above.
-                                if (pocketedBalls[i].type != pocketedBalls[i + 1].type)
+                                // Adjacent comparison: a stripe beside a spot in the list makes a
+                                // foul. The cue ball was already ruled out above.
+                                if (BSim.isBallOnList(pocketedBalls[i].type, BBallList.poolStripes) != BSim.isBallOnList(pocketedBalls[i + 1].type, BBallList.poolStripes))
                                 {
                                     message = "FOUL_POTTED_WRONG_BALL";
                                     foul = true;
@@ -457,16 +456,16 @@ namespace BallGame
                 game.sim.respot(cueBall.index, cueBall.slot.p);
             }
 
-            // decide if 8-ball is on or off now
-            if (player.targetBalls != BBallList.pool8Ball)
+            // decide if 8-ball is on or off now, for each player, as either may have lost the
+            // last ball of a group
+            foreach (BPlayerPool each in controller.playerList)
+            if (each.targetBalls != BBallList.pool8Ball)
             {
-                // This re-reads the current player, which is unchanged because the turn is only
-                // switched later in switchPlayers.
-                player = controller.playerList[iPlayer] as BPlayerPool;
+                player = each;
 
                 // This counts the cue ball plus one other ball, so 2 means only the 8 remains and
                 // it becomes on.
-                if (game.ballsOnTable.Count == 2)
+                if (game.sim.tableBalls.Count == 2)
                 {
                     // there's only 1 ball left (+ the cue), so 8-ball is on!
                     player.targetBalls = BBallList.pool8Ball;

@@ -565,7 +565,7 @@ namespace BallGame
             }
 
             // check game over
-            if (game.ballsOnTable.Count <= 1) // only cue left
+            if (game.sim.tableBalls.Count <= 1) // only cue left
             {
                 gameOver = true;
                 winner = null;
