@@ -40,6 +40,7 @@ namespace Example
 			demo.renderGame = renderGame;
 
 			var main = add<global::Main>("Main", null);
+			main.gameObject.AddComponent<FontSize>();
 			main.crowdController = crowd;
 			main.stadium = stadium;
 			main.tables = tables;
@@ -167,7 +168,7 @@ namespace Example
 			front.aboutRoot = about.gameObject;
 			var stateAbout = state<FStateInformation>("stateAbout");
 			stateAbout.type = FStateInformation.Type.about;
-			stateAbout.title = text("title", about, 0f, 320f, 600f, 400f);
+			stateAbout.title = heading("title", about, 0f, 320f, 600f, 400f);
 			var stateIntro = state<FStateInformation>("stateGameIntro");
 			stateIntro.type = FStateInformation.Type.gameIntro;
 			stateIntro.title = stateAbout.title;
@@ -180,14 +181,19 @@ namespace Example
 			_main.stateOptions = stateOptions;
 			var options = rect("options", f, 240f, 60f, 1040f, 660f);
 			front.options = options;
-			stateOptions.title = text("title", options, 0f, 520f, 800f, 600f);
-			var optionRows = rect("rows", options, 0f, 100f, 800f, 510f);
+			stateOptions.title = heading("title", options, 0f, 520f, 800f, 600f);
+			// the rows scroll in their view when there are more than it holds
+			var optionView = rect("view", options, 0f, 100f, 760f, 510f);
+			var optionBar = rect("scrollBar", options, 770f, 100f, 800f, 510f).gameObject.AddComponent<Scrollbar>();
+			optionBar.direction = Scrollbar.Direction.TopToBottom;
+			optionView.gameObject.AddComponent<MyScrollRect>().scrollbar = optionBar;
+			var optionRows = rect("rows", optionView, 0f, 0f, 760f, 410f);
 			optionRows.gameObject.AddComponent<VerticalLayoutGroup>().spacing = 4f;
 			var template = row("option", optionRows, 50f);
 			var option = template.gameObject.AddComponent<OptionList>();
-			option.label = text("label", template, 0f, 0f, 560f, 50f);
-			option.downList = button("-", template, 580f, 0f, 680f, 50f, "-");
-			option.upList = button("+", template, 700f, 0f, 800f, 50f, "+");
+			option.label = text("label", template, 0f, 0f, 540f, 50f);
+			option.downList = button("-", template, 560f, 0f, 640f, 50f, "-");
+			option.upList = button("+", template, 660f, 0f, 740f, 50f, "+");
 			front.optionTemplate = option;
 			stateOptions.okayButton = button("okay", options, 100f, 0f, 350f, 80f, "", stateOptions.onOkay).gameObject;
 			stateOptions.cancelButton = button("cancel", options, 450f, 0f, 700f, 80f, "", stateOptions.onCancel).gameObject;
@@ -197,7 +203,7 @@ namespace Example
 			_main.stateProfileNew = stateNew;
 			var newRoot = rect("profileNew", f, 240f, 160f, 1040f, 560f);
 			stateNew.root = newRoot.gameObject;
-			stateNew.title = text("title", newRoot, 0f, 320f, 800f, 400f);
+			stateNew.title = heading("title", newRoot, 0f, 320f, 800f, 400f);
 			stateNew.longNameKey = text("longNameKey", newRoot, 0f, 220f, 300f, 280f);
 			stateNew.longName = input("longName", newRoot, 320f, 220f, 800f, 280f);
 			stateNew.shortNameKey = text("shortNameKey", newRoot, 0f, 130f, 300f, 190f);
@@ -210,7 +216,7 @@ namespace Example
 			_main.stateProfileEdit = stateEdit;
 			var editRoot = rect("profileView", f, 140f, 20f, 1140f, 700f);
 			front.newPlayerProfile = editRoot.gameObject;
-			stateEdit.title = text("title", editRoot, 0f, 600f, 1000f, 680f);
+			stateEdit.title = heading("title", editRoot, 0f, 600f, 1000f, 680f);
 			stateEdit.nameInputKey = text("nameKey", editRoot, 0f, 530f, 300f, 580f);
 			stateEdit.nameInput = input("name", editRoot, 320f, 530f, 1000f, 580f);
 			stateEdit.shortNameInputKey = text("shortNameKey", editRoot, 0f, 460f, 300f, 510f);
@@ -224,7 +230,7 @@ namespace Example
 			_main.stateProfileSelect = stateSelect;
 			var selectRoot = rect("profileSelect", f, 240f, 60f, 1040f, 660f);
 			stateSelect.root = selectRoot.gameObject;
-			stateSelect.title = text("title", selectRoot, 0f, 520f, 800f, 600f);
+			stateSelect.title = heading("title", selectRoot, 0f, 520f, 800f, 600f);
 			stateSelect.nameProfile = text("name", selectRoot, 0f, 460f, 800f, 510f);
 			stateSelect.list = list<UiListText>("profiles", selectRoot, 0f, 100f, 800f, 450f);
 			stateSelect.okay = button("okay", selectRoot, 100f, 0f, 350f, 80f, "", stateSelect.onOkay).gameObject;
@@ -235,7 +241,7 @@ namespace Example
 			_main.stateFoeSelect = stateFoe;
 			var foeRoot = rect("foeSelect", f, 140f, 60f, 1140f, 660f);
 			stateFoe.root = foeRoot.gameObject;
-			stateFoe.title = text("title", foeRoot, 0f, 520f, 1000f, 600f);
+			stateFoe.title = heading("title", foeRoot, 0f, 520f, 1000f, 600f);
 			stateFoe.nameProfile = text("name", foeRoot, 0f, 460f, 1000f, 510f);
 			stateFoe.keyName = text("nameKey", foeRoot, 0f, 400f, 700f, 450f);
 			stateFoe.listName = list<UiListText>("names", foeRoot, 0f, 100f, 700f, 390f);
@@ -249,7 +255,7 @@ namespace Example
 			_main.stateSelectGame = stateSelectGame;
 			var gameRoot = rect("gameSelect", f, 140f, 60f, 1140f, 660f);
 			front.rootGameSelect = gameRoot.gameObject;
-			stateSelectGame.title = text("title", gameRoot, 0f, 520f, 1000f, 600f);
+			stateSelectGame.title = heading("title", gameRoot, 0f, 520f, 1000f, 600f);
 			stateSelectGame.rulesTitle = text("rules", gameRoot, 0f, 440f, 450f, 500f);
 			front.gameList = list<UiListText>("gameList", gameRoot, 0f, 200f, 450f, 430f);
 			stateSelectGame.tableTitle = text("table", gameRoot, 500f, 440f, 1000f, 500f);
@@ -295,7 +301,7 @@ namespace Example
 			_main.stateEndGame = stateEnd;
 			var endRoot = rect("endGame", f, 140f, 60f, 1140f, 660f);
 			stateEnd.root = endRoot.gameObject;
-			stateEnd.title = text("title", endRoot, 0f, 520f, 1000f, 600f);
+			stateEnd.title = heading("title", endRoot, 0f, 520f, 1000f, 600f);
 			var names = rect("names", endRoot, 0f, 440f, 1000f, 500f);
 			stateEnd.leftName = rect("player", names, 0f, 0f, 400f, 60f).gameObject;
 			label(stateEnd.leftName.transform, "");
@@ -309,7 +315,7 @@ namespace Example
 			_main.stateWin = stateWin;
 			var winRoot = rect("win", f, 0f, 0f, width, height);
 			stateWin.rootGui = winRoot.gameObject;
-			stateWin.title = text("title", winRoot, 140f, 600f, 1140f, 680f);
+			stateWin.title = heading("title", winRoot, 140f, 600f, 1140f, 680f);
 			stateWin.information = text("information", winRoot, 140f, 40f, 1140f, 120f);
 			stateWin.cameraFocus = rect("cameraFocus", winRoot, 140f, 140f, 1140f, 580f);
 			stateWin.scene = obj("trophyScene", stateWin.transform);

@@ -2,9 +2,10 @@
 // scene, then runs frames of 1/30 s on a 1280 x 720 screen at 96 dpi, reading one command a line
 // from the script file named, or from standard input, until the input ends.
 //
-//     dotnet run --project example -- [--data DIR] [SCRIPT]
+//     dotnet run --project example -- [--data DIR] [--scene controls] [SCRIPT]
 //
-// --data DIR is the folder the game keeps its profiles and options in.
+// --data DIR is the folder the game keeps its profiles and options in; --scene controls loads,
+// in place of the game, the scene of the library's controls that the game does not use.
 using System;
 using System.IO;
 using UnityEngine;
@@ -17,16 +18,19 @@ namespace Example
 		{
 			string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".ballgame");
 			string script = null;
+			bool controls = false;
 			for (int i = 0; i < _args.Length; i++)
 			{
 				if (_args[i] == "--data" && i + 1 < _args.Length) data = _args[++i];
+				else if (_args[i] == "--scene" && i + 1 < _args.Length) controls = _args[++i] == "controls";
 				else script = _args[i];
 			}
 			Time.deltaTime = 1f / 30f;
 			Screen.width = 1280;
 			Screen.height = 720;
 			Screen.dpi = 96f;
-			GameScene.load(Path.GetFullPath(data));
+			if (controls) ControlsScene.load(Path.GetFullPath(data));
+			else GameScene.load(Path.GetFullPath(data));
 			var commands = new Commands(Console.Out);
 			using (TextReader input = script == null ? Console.In : File.OpenText(script))
 			{

@@ -57,6 +57,14 @@ namespace Example
 			return t;
 		}
 
+		// a title, drawn at the title size
+		internal static Text heading(string _name, Transform _parent, float _x0, float _y0, float _x1, float _y1)
+		{
+			var t = text(_name, _parent, _x0, _y0, _x1, _y1);
+			t.gameObject.AddComponent<UiStuff.UiTextSizer>().size = UiStuff.UiTextSizer.Size.title;
+			return t;
+		}
+
 		internal static Text label(Transform _parent, string _text)
 		{
 			var t = fill("Text", _parent).gameObject.AddComponent<Text>();
