@@ -9,7 +9,7 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
-		[SerializeField] Rect viewport = new Rect(0f, 0f, 1f, 1f);
+		Rect viewport = new Rect(0f, 0f, 1f, 1f);
 
 		/// <summary>
 		/// Where the camera draws, in screen pixels.

@@ -50,11 +50,6 @@ namespace UnityEngine
 			Input.endFrame();
 		}
 
-		public static void run(int frames)
-		{
-			for (int i = 0; i < frames; i++) step();
-		}
-
 		static void pointer()
 		{
 			Vector2 mouse = Input.mousePosition;

@@ -36,11 +36,6 @@ namespace UnityEngine
 		/// Copies a GameObject, or the GameObject of a component, with its children and components;
 		/// references inside the copied hierarchy point at the copies.
 		/// </summary>
-		public static Object Instantiate(Object original)
-		{
-			return Scene.instantiate(original, null);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Scene.instantiate(original, null);

@@ -46,7 +46,7 @@ namespace UnityEngine.UI
 		public float minValue = 0f;
 		public float maxValue = 1f;
 		public RectTransform handleRect;
-		[SerializeField] float sliderValue;
+		float sliderValue;
 
 		public float value
 		{
@@ -61,7 +61,7 @@ namespace UnityEngine.UI
 
 		public Direction direction = Direction.BottomToTop;
 		public float size = 0.2f;
-		[SerializeField] float barValue;
+		float barValue;
 
 		public float value
 		{
