@@ -142,9 +142,7 @@ namespace Example
 			var rt = go.transform as RectTransform;
 			if (rt != null)
 			{
-				var corners = new Vector3[4];
-				rt.GetWorldCorners(corners);
-				return (corners[0] + corners[2]) * 0.5f;
+				return Util.getRange(rt).getMiddle();
 			}
 			var renderer = go.GetComponent<Renderer>();
 			Vector3 middle = renderer != null ? renderer.bounds.center : go.transform.position;
