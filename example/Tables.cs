@@ -66,13 +66,14 @@ namespace Example
 			}
 			addMesh(collision, "straight", cushions);
 			addMesh(collision, "corners", jaws.ToArray());
+			// each pocket reaches a ball touching the jaws beside it, so that no ball passes between
 			var pockets = new List<Vector2[]>();
 			foreach (float x in new[] { -1f, 1f })
 			{
 				pockets.Add(square(new Vector2(x * (w + 0.035f), 0f), 0.075f));
 				foreach (float y in new[] { -1f, 1f })
 				{
-					pockets.Add(square(new Vector2(x * (w + 0.015f), y * (h + 0.015f)), 0.08f));
+					pockets.Add(square(new Vector2(x * (w + 0.015f), y * (h + 0.015f)), 0.085f));
 				}
 			}
 			addMesh(collision, "pocketCenters", pockets.ToArray());

@@ -58,5 +58,39 @@ namespace Game.Tests
 			Assert.True(cue.pos.y < TestTable.halfLength - 3f * sim.getBallRadius(), "the ball came back off the cushion");
 			Assert.Equal(Vector2.zero, cue.vel);
 		}
+
+		// the example's tables, as the game imports them
+		[Theory]
+		[InlineData("table", 1.12f, 2.24f)]
+		[InlineData("tableLarge", 1.6f, 3.2f)]
+		public void ABallSentAtAPocketFromAnywhereAcrossItsMouthDropsOrStaysOnTheTable(string _table, float _width, float _length)
+		{
+			new Start();
+			var game = BDescGame.getGameList().Find(g => g.meshName == _table && g.rules == BRules.pool);
+			float w = _width * 0.5f, h = _length * 0.5f;
+			// down the left cushion into a corner pocket, and across the table into a side pocket
+			var shots = new List<(Vector2 from, Vector2 vel)>();
+			for (float d = 0.03f; d <= 0.1f; d += 0.002f)
+			{
+				shots.Add((new Vector2(-w + d, -h + 0.4f), new Vector2(0f, -2f)));
+				shots.Add((new Vector2(w - 0.3f, d - 0.065f), new Vector2(2f, 0f)));
+			}
+			foreach (var shot in shots)
+			{
+				var sim = new BSim(game, BSim.Type.basic);
+				var layout = new BallLayout();
+				foreach (var ball in sim.masterBalls)
+				{
+					layout.balls.Add(ball.type == BBallType.cue ? shot.from : new Vector2(-0.3f + 0.04f * layout.balls.Count, h - 0.2f));
+				}
+				sim.setLayout(layout);
+				sim.applyCueInput(new BSimCueInput { vel = shot.vel });
+				runToRest(sim);
+				foreach (var ball in sim.tableBalls)
+				{
+					Assert.True(Mathf.Abs(ball.pos.x) < w && Mathf.Abs(ball.pos.y) < h, ball.type + " left the table at " + ball.pos.x + ", " + ball.pos.y + " from " + shot.from.x + ", " + shot.from.y);
+				}
+			}
+		}
 	}
 }
