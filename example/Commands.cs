@@ -8,10 +8,10 @@ using UnityEngine.UI;
 namespace Example
 {
 	/// <summary>
-	/// Runs the typed commands: wait N, click WHAT, type WHAT TEXT, key KEY [N], drag WHAT DX DY and
-	/// show. WHAT is an active object's name or a text shown on screen; WHAT/NAME is the object
-	/// NAME inside it (for a text, inside the text's parent). A click, a key or a drag is followed by
-	/// a few frames, so that the game has answered before the next command.
+	/// Runs the typed commands: wait N, click WHAT, type WHAT TEXT, key KEY [N], drag WHAT DX DY,
+	/// wheel WHAT N and show. WHAT is an active object's name or a text shown on screen; WHAT/NAME is
+	/// the object NAME inside it (for a text, inside the text's parent). A click, a key, a drag or a
+	/// wheel is followed by a few frames, so that the game has answered before the next command.
 	/// </summary>
 	class Commands
 	{
@@ -41,6 +41,7 @@ namespace Example
 					case "type": type(rest); break;
 					case "key": key(rest); break;
 					case "drag": drag(rest); break;
+					case "wheel": wheel(rest); break;
 					case "show": show(); break;
 					default: throw new ArgumentException("unknown command");
 				}
@@ -111,7 +112,18 @@ namespace Example
 			frames(settleFrames);
 		}
 
-		// each active text, text mesh, input field and slider, as "path: text"
+		// the wheel turned by N over WHAT for one frame
+		void wheel(string _rest)
+		{
+			string[] parts = _rest.Split(' ');
+			if (parts.Length != 2) throw new ArgumentException("wheel WHAT N");
+			mouse = find(parts[0]);
+			Input.setScrollWheel(float.Parse(parts[1], CultureInfo.InvariantCulture));
+			frames(1);
+			frames(settleFrames);
+		}
+
+		// each active text, text mesh that a camera shows, input field and slider, as "path: text"
 		void show()
 		{
 			foreach (var root in Frames.roots())
@@ -125,7 +137,7 @@ namespace Example
 			if (!_go.activeInHierarchy) return;
 			string text = null;
 			if (_go.GetComponent<Text>() != null) text = _go.GetComponent<Text>().text;
-			else if (_go.GetComponent<TextMesh>() != null) text = _go.GetComponent<TextMesh>().text;
+			else if (_go.GetComponent<TextMesh>() != null && seen(_go.transform.position, out _)) text = _go.GetComponent<TextMesh>().text;
 			else if (_go.GetComponent<InputField>() != null) text = _go.GetComponent<InputField>().text;
 			else if (_go.GetComponent<Slider>() != null) text = _go.GetComponent<Slider>().value.ToString("0.00", CultureInfo.InvariantCulture);
 			if (!string.IsNullOrEmpty(text)) output.WriteLine(_path + ": " + text.Replace("\n", " | "));
@@ -146,13 +158,21 @@ namespace Example
 			}
 			var renderer = go.GetComponent<Renderer>();
 			Vector3 middle = renderer != null ? renderer.bounds.center : go.transform.position;
+			if (seen(middle, out Vector3 p)) return p;
+			throw new ArgumentException("nothing shows " + _what);
+		}
+
+		// whether a camera shows the point, and where on the screen
+		static bool seen(Vector3 _point, out Vector3 _screen)
+		{
 			foreach (var camera in all<Camera>())
 			{
 				if (!camera.enabled) continue;
-				Vector3 p = camera.WorldToScreenPoint(middle);
-				if (p.z > 0f && camera.pixelRect.Contains(p)) return p;
+				_screen = camera.WorldToScreenPoint(_point);
+				if (_screen.z > 0f && camera.pixelRect.Contains(_screen)) return true;
 			}
-			throw new ArgumentException("nothing shows " + _what);
+			_screen = Vector3.zero;
+			return false;
 		}
 
 		internal static GameObject findObject(string _what)

@@ -114,7 +114,7 @@ namespace Example
 			return crowd;
 		}
 
-		// what draws a game: its camera, the ball, the cue, the cue ball's path and the effects
+		// what draws a game: its camera, the ball and its shadow, the cue, the cue ball's path and the effects
 		static RenderGame makeRenderGame(Transform _prefabs)
 		{
 			var render = add<RenderGame>("RenderGame", _prefabs);
@@ -125,6 +125,8 @@ namespace Example
 			ball.pathParticles = add<TrailRenderer>("path", ball.transform);
 			ball.sparks = add<ParticleSystem>("sparks", ball.transform);
 			render.ballPrefab = ball;
+			var flat = new Mesh { vertices = new[] { new Vector3(-1f, -1f, 0f), new Vector3(1f, 1f, 0f) } };
+			render.shadowPrefab = model("shadow", _prefabs, flat, new Color(0f, 0f, 0f));
 			var board = model("billboard", _prefabs, box(0.5f), Color.white);
 			var boards = new List<BallBillboard>();
 			foreach (BBallType type in Enum.GetValues(typeof(BBallType)))

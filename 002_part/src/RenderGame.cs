@@ -3,9 +3,9 @@ using UnityEngine;
 using BallGame;
 
 /// <summary>
-/// Draws a game: the table, a RenderBall for each ball, the cue and the path of the cue ball, and
-/// the collision effects; its camera follows the game's camera. It also strikes the cue: when the
-/// game asks for the cue animation it plays it, then tells the game it has finished.
+/// Draws a game: the table, a RenderBall and its shadow for each ball, the cue and the path of the
+/// cue ball, and the collision effects; its camera follows the game's camera. It also strikes the
+/// cue: when the game asks for the cue animation it plays it, then tells the game it has finished.
 /// </summary>
 public class RenderGame : MonoBehaviour {
     public Camera myCamera;
@@ -14,7 +14,10 @@ public class RenderGame : MonoBehaviour {
     public GameObject cue;
     public RenderCueBallPath cueBallPath;
     public RenderCollision collisionPrefab;
-    public float collisionLife = 1f;
+    /// <summary>
+    /// The flat model copied for each ball's shadow.
+    /// </summary>
+    public GameObject shadowPrefab;
     /// <summary>
     /// Seconds from the start of the cue's stroke to its strike.
     /// </summary>
@@ -52,6 +55,9 @@ public class RenderGame : MonoBehaviour {
             made.Add(rb.pathParticles.gameObject);
             rb.setRenderBall(renderBall);
             rb.setTrailColor(renderBall.desc.trailColor);
+            GameObject shadow = Instantiate(shadowPrefab, transform);
+            made.Add(shadow);
+            rb.setShadowMesh(shadow);
             rb.setShadow(lightPos, Vector3.zero, new Vector3(0f, 0f, 1f), 0.001f);
             foreach (BallBillboard billboard in billboards) {
                 if (billboard.ballType == renderBall.desc.type) {
@@ -141,7 +147,7 @@ public class RenderGame : MonoBehaviour {
         }
         for (int i = collisions.Count - 1; i >= 0; i--) {
             collisionAge[i] += Time.deltaTime;
-            if (collisionAge[i] > collisionLife) {
+            if (collisionAge[i] > collisions[i].GetComponent<RenderCollision>().life) {
                 Destroy(collisions[i]);
                 made.Remove(collisions[i]);
                 collisions.RemoveAt(i);

@@ -61,8 +61,21 @@ namespace Game.Tests
 			Assert.NotEqual(view, match.getViewDirection());
 			start.run("drag basicPower 90 0");
 			Assert.Equal(0.95f * 0.95f, match.getCurrentInput().power, 2);
-			start.run("key Space", "wait 10");
+			var render = start.main.stateGame.renderGame;
+			var before = new List<RenderCollision>(render.GetComponentsInChildren<RenderCollision>(false));
+			start.run("key Space");
+			RenderCollision effect = null;
+			for (int i = 0; i < 60 && effect == null; i++)
+			{
+				start.run("wait 1");
+				effect = System.Array.Find(render.GetComponentsInChildren<RenderCollision>(false), e => !before.Contains(e));
+			}
 			Assert.True(match.areBallMoving());
+			// the first collision effect of the shot lasts its life, 150 frames
+			start.run("wait 140");
+			Assert.True(effect != null);
+			start.run("wait 15");
+			Assert.True(effect == null);
 
 			var gui = start.main._guiGame;
 			bool sawThinking = false;
@@ -86,6 +99,15 @@ namespace Game.Tests
 			foreach (var type in match.getPockettedBalls()) potted.Add(start.main.ballIcons.get(type));
 			Assert.NotEmpty(potted);
 			Assert.Equal(potted, rack);
+
+			// each ball's shadow lies under it while it is on the table
+			var shadowOf = typeof(RenderBall).GetField("shadow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			foreach (var ball in render.GetComponentsInChildren<RenderBall>(false))
+			{
+				var shadow = (GameObject)shadowOf.GetValue(ball);
+				Assert.Equal(ball.getRenderBall().onTable, shadow.activeSelf);
+				if (shadow.activeSelf) Assert.True(((Vector2)(shadow.transform.position - ball.transform.position)).magnitude < 0.02f, ball.name);
+			}
 		}
 	
 		[Fact]
@@ -132,6 +154,9 @@ namespace Game.Tests
 			start.run("click Cue");
 			Assert.Equal(0, match.getViewType());
 			Assert.Equal(cue, camera.position);
+			float zoom = match.getCurrentZoom();
+			start.run("wheel playArea 2");
+			Assert.Equal(zoom + 2f, match.getCurrentZoom());
 		}
 
 		[Fact]

@@ -24,7 +24,9 @@ namespace Game.Tests
 			string shown = start.run("click Help", "wait 2", "show");
 			Assert.Contains("helpTitle/Text: Ball Game: quick start", shown);
 			Assert.Contains("txt: Starting out", shown);
-			Assert.Contains("txt: What it does", shown);
+			Assert.DoesNotContain("txt: What it does", shown);
+			Assert.Contains("txt: What it does", start.run("wheel displayArea -3", "show"));
+			start.run("wheel displayArea 3");
 
 			start.run("drag displayArea 0 200");
 			float dragged = help.scrollBar.value;

@@ -45,6 +45,19 @@ namespace Game.Tests
 			Assert.Equal(BBallType.cue, Assert.Single(sim.tableBalls).type);
 		}
 
+		// what the computer players ask when they choose the balls to play and to leave
+		[Fact]
+		public void APottedBallIsNoLongerOfTheTypesOnTheTable()
+		{
+			var listener = new Listener();
+			var sim = shoot(listener, BSim.Type.basic, new Vector2(2f, 0f), ("cue", new Vector2(0f, 0f)), ("red", new Vector2(0.3f, 0f)), ("yellow", new Vector2(0f, 0.5f)));
+			Assert.True(sim.hasReds());
+			runToRest(sim);
+			Assert.False(sim.hasReds());
+			Assert.True(sim.hasType(BBallType.yellow));
+			Assert.False(sim.hasTypes(new[] { BBallType.red, BBallType.pink }));
+		}
+
 		[Fact]
 		public void BallSentIntoACushionComesBackAndComesToRest()
 		{

@@ -30,6 +30,10 @@ namespace Game.Tests
 				Assert.Contains("columnHeader(Clone)/name: " + column, bracket);
 			}
 			Assert.Equal(7, Example.Commands.findObject("Connectors").transform.childCount);
+			var camera = start.main.stateShowTournamentTable.myCamera;
+			float size = camera.orthographicSize;
+			start.run("wheel displayArea 1");
+			Assert.True(camera.orthographicSize < size, "the wheel zooms in");
 
 			int a, b;
 			Assert.True(tour.getNextGame(out a, out b));

@@ -1043,7 +1043,7 @@ public class BSim
 	/// </summary>
 	internal bool	hasType( BBallType _type )
 	{
-		foreach( var ball in masterBalls )
+		foreach( var ball in tableBalls )
 		{
 			if( ball.type == _type )
 			{
@@ -1056,7 +1056,7 @@ public class BSim
 	
 	internal bool	hasTypes( BBallType[] _types )
 	{
-		foreach( var ball in masterBalls )
+		foreach( var ball in tableBalls )
 		{
 			foreach( var type in _types )
 			{
