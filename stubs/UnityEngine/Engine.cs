@@ -103,11 +103,9 @@ namespace UnityEngine
 	public static class QualitySettings
 	{
 		public static string[] names = { "Low", "Medium", "High" };
-		internal static int level;
-
+		// there is no picture whose quality could change
 		public static void SetQualityLevel(int index)
 		{
-			level = index;
 		}
 	}
 

@@ -59,14 +59,6 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>
-	/// Marks a private field that Unity saves with the scene, and copies on Instantiate.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute
-	{
-	}
-
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HideInInspector : Attribute
 	{

@@ -22,7 +22,6 @@ namespace UnityEngine
 	{
 		public Color color = Color.white;
 		public Texture mainTexture;
-		[NonSerialized] internal Vector2 textureOffset;
 
 		public Material() { }
 
@@ -38,9 +37,9 @@ namespace UnityEngine
 			color = value;
 		}
 
+		// there is no texture to draw with an offset
 		public void SetTextureOffset(string propertyName, Vector2 value)
 		{
-			textureOffset = value;
 		}
 	}
 
@@ -174,14 +173,9 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public float volume = 1f;
-		/// <summary>
-		/// How many times it was played, as there is no sound to hear.
-		/// </summary>
-		[NonSerialized] public int playCount;
-
+		// there is no sound to hear
 		public void Play()
 		{
-			playCount++;
 		}
 	}
 }

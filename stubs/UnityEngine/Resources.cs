@@ -13,7 +13,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		static readonly string[] textExtensions = { ".txt", ".xml", ".bytes" };
+		static readonly string[] textExtensions = { ".txt", ".xml" };
 
 		public static Object Load(string path)
 		{

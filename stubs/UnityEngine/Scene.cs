@@ -231,8 +231,8 @@ namespace UnityEngine
 			return copy;
 		}
 
-		// copies what Unity saves of a component: public and [SerializeField] fields of the game's
-		// classes, and all but the [NonSerialized] fields of the engine's own
+		// copies what Unity saves of a component: the public fields of the game's classes, and all
+		// but the [NonSerialized] fields of the engine's own
 		static void copyFields(object from, object to, Dictionary<object, object> map)
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
@@ -241,7 +241,7 @@ namespace UnityEngine
 				foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
 					if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly) continue;
-					if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (!engine && !f.IsPublic) continue;
 					object value;
 					if (copyValue(f.GetValue(from), f.FieldType, map, out value)) f.SetValue(to, value);
 				}

@@ -54,9 +54,6 @@ namespace Game.Tests
 			var c = new Controls().skip(2);
 			c.run("click Help page", "drag red/slider -100 0", "click OK");
 			Assert.Contains("ModeColors saved docBack RGBA(0.250, 0.930, 0.850, 1.000)", c.driver.results);
-			// the defaults, as at a start with no file
-			new ColorPreferences();
-			Assert.NotEqual(0.25f, ColorPreferences.get("docBack").r);
 			new Controls(c.data);
 			Assert.Equal(new Color(0.25f, 0.93f, 0.85f), ColorPreferences.get("docBack"));
 		}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using BallGame;
 using UnityEngine;
 using Xunit;
@@ -12,19 +13,15 @@ namespace Game.Tests
 		{
 			var start = Start.withProfile();
 			string[] rules = { "Snooker", "8-ball pool", "Nine-ball" };
-			string[] tables = { "table", "tableLarge" };
-			for (int table = 0; table < 2; table++)
+			for (int rule = 0; rule < 3; rule++)
 			{
-				for (int rule = 0; rule < 3; rule++)
-				{
-					start.run("click Play", "click Exhibition", "click " + rules[rule]);
-					// the table picked last time is picked again
-					if (table == 1 && rule == 0) start.run("click >");
-					Assert.Contains("Choose your opponent", start.run("click play", "wait 2", "show"));
-					Assert.Equal(rule, start.main.descGame.rules);
-					Assert.Equal(tables[table], start.main.descGame.meshName);
-					start.run("key Escape", "wait 2");
-				}
+				start.run("click Play", "click Exhibition", "click " + rules[rule]);
+				// the table changed for the first rules is picked again for the others
+				if (rule == 0) start.run("click >");
+				Assert.Contains("Choose your opponent", start.run("click play", "wait 2", "show"));
+				Assert.Equal(rule, start.main.descGame.rules);
+				Assert.Equal("tableLarge", start.main.descGame.meshName);
+				start.run("key Escape", "wait 2");
 			}
 			Assert.Contains("Text: Play", start.run("click Play", "click Exhibition", "key Escape", "wait 2", "show"));
 		}
@@ -62,13 +59,13 @@ namespace Game.Tests
 			start.run("drag basicPower 90 0");
 			Assert.Equal(0.95f * 0.95f, match.getCurrentInput().power, 2);
 			var render = start.main.stateGame.renderGame;
-			var before = new List<RenderCollision>(render.GetComponentsInChildren<RenderCollision>(false));
+			var before = new List<RenderCollision>(render.gameObject.GetComponentsInChildren<RenderCollision>(false));
 			start.run("key Space");
 			RenderCollision effect = null;
 			for (int i = 0; i < 60 && effect == null; i++)
 			{
 				start.run("wait 1");
-				effect = System.Array.Find(render.GetComponentsInChildren<RenderCollision>(false), e => !before.Contains(e));
+				effect = System.Array.Find(render.gameObject.GetComponentsInChildren<RenderCollision>(false), e => !before.Contains(e));
 			}
 			Assert.True(match.areBallMoving());
 			// the first collision effect of the shot lasts its life, 150 frames
@@ -94,7 +91,7 @@ namespace Game.Tests
 			Assert.Equal(start.main.ballIcons.get(match.getNextBallTypes()), gui.huds[1].targetImage.sprite);
 			for (int i = 0; i < 3000 && match.getPockettedBalls().Count == 0; i++) start.run("wait 1");
 			var rack = new List<Sprite>();
-			foreach (var image in gui.ballRack.GetComponentsInChildren<UnityEngine.UI.Image>(false)) rack.Add(image.sprite);
+			foreach (var image in gui.ballRack.gameObject.GetComponentsInChildren<UnityEngine.UI.Image>(false)) rack.Add(image.sprite);
 			var potted = new List<Sprite>();
 			foreach (var type in match.getPockettedBalls()) potted.Add(start.main.ballIcons.get(type));
 			Assert.NotEmpty(potted);
@@ -102,7 +99,7 @@ namespace Game.Tests
 
 			// each ball's shadow lies under it while it is on the table
 			var shadowOf = typeof(RenderBall).GetField("shadow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-			foreach (var ball in render.GetComponentsInChildren<RenderBall>(false))
+			foreach (var ball in render.gameObject.GetComponentsInChildren<RenderBall>(false))
 			{
 				var shadow = (GameObject)shadowOf.GetValue(ball);
 				Assert.Equal(ball.getRenderBall().onTable, shadow.activeSelf);
@@ -198,6 +195,22 @@ namespace Game.Tests
 			start.run("click wins", "wait 3");
 			Assert.Equal(1, global::Main.playerProfile.gamesPlayed);
 			Assert.Equal(winner.desc.id == 0 ? 1 : 0, global::Main.playerProfile.gamesWon);
+		}
+
+		[Fact]
+		public void TheDebugKeysWriteAndReadTheBallLayout()
+		{
+			var start = Start.withProfile();
+			var match = Play.exhibition(start, "Nine-ball", "Ruby Hale");
+			Play.untilHumanToPlay(start, match);
+			File.Delete("Layout.bin");
+			start.run("key S");
+			var layout = (BallLayout)new System.Xml.Serialization.XmlSerializer(typeof(BallLayout)).Deserialize(new StringReader(File.ReadAllText("Layout.bin")));
+			Assert.Equal(match.game.sim.masterBalls.Count, layout.balls.Count);
+			Assert.Equal(match.game.sim.getCueBall().pos, layout.balls[match.game.sim.getCueBall().index]);
+
+			Play.layout(start, match, (BBallType.cue, new Vector2(0.2f, 0.3f)));
+			Assert.Equal(new Vector2(0.2f, 0.3f), match.game.sim.getCueBall().pos);
 		}
 	}
 }

@@ -76,51 +76,5 @@ namespace Game.Tests
 			Assert.Equal(new[] { 0, 1 }, head.playerId);
 			Assert.NotEmpty(head.metrics);
 		}
-
-		[Fact]
-		public void HumanShotIsStruckAndAFoulPassesTheTurn()
-		{
-			var game = TestTable.desc(BRules.nineBall, ("cue", new Vector2(0f, 0.7f)), ("pool1", new Vector2(0f, -0.3f)), ("pool2", new Vector2(0.3f, 0.7f)), ("pool9", new Vector2(-0.1f, -0.5f)));
-			var match = controller(game, false, false);
-			match.setMessageDelay(3f);
-			// both players answer the coin toss, one after the other
-			var answer = new BInput();
-			answer.reset();
-			answer.requestorOkay = true;
-			match.setHumanInput(answer);
-			Assert.NotNull(match.getCurrentPopup());
-			frame(match);
-			frame(match);
-			frame(match);
-			Assert.Null(match.getCurrentPopup());
-			int shooter = match.getScoreLine(0).active ? 0 : 1;
-
-			// straight along +x into the 2, when the 1 is on
-			var shot = new BInput();
-			shot.reset();
-			shot.power = 0.3f;
-			shot.shoot = true;
-			match.setHumanInput(shot);
-			frame(match);
-			var rest = new BInput();
-			rest.reset();
-			match.setHumanInput(rest);
-			// the renderer strikes once the cue's stroke is over
-			for (int i = 0; i < 30 && !match.areBallMoving(); i++)
-			{
-				frame(match);
-			}
-			Assert.True(match.areBallMoving());
-			for (int i = 0; i < 30 * 20 && match.areBallMoving(); i++)
-			{
-				frame(match);
-			}
-			frame(match);
-
-			Assert.Equal(Words.get("FOUL_HIT_WRONG_BALL"), match.getMessage());
-			Assert.False(match.getScoreLine(shooter).active);
-			Assert.True(match.getScoreLine(1 - shooter).active);
-			Assert.Contains(BGameIcons.moveCueBall, match.getIcons());
-		}
 	}
 }

@@ -91,12 +91,7 @@ namespace Game.Tests
 			foreach (var shot in shots)
 			{
 				var sim = new BSim(game, BSim.Type.basic);
-				var layout = new BallLayout();
-				foreach (var ball in sim.masterBalls)
-				{
-					layout.balls.Add(ball.type == BBallType.cue ? shot.from : new Vector2(-0.3f + 0.04f * layout.balls.Count, h - 0.2f));
-				}
-				sim.setLayout(layout);
+				sim.setLayout(Play.layout(sim, (BBallType.cue, shot.from)));
 				sim.applyCueInput(new BSimCueInput { vel = shot.vel });
 				runToRest(sim);
 				foreach (var ball in sim.tableBalls)

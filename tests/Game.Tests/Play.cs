@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Xml.Serialization;
@@ -81,27 +82,37 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Puts the balls named where given and the others in a line by the left cushion, through the
-		/// layout file that the L key of a game reads.
+		/// A layout of the balls: each one given goes to one ball of its type, the others stand in a
+		/// block left of the middle, out of the way.
 		/// </summary>
-		internal static void layout(Start _start, BController _match, params (BBallType type, Vector2 p)[] _placed)
+		internal static BallLayout layout(BSim _sim, params (BBallType type, Vector2 p)[] _placed)
 		{
 			var layout = new BallLayout();
-			float parked = -0.9f;
-			foreach (var ball in _match.game.sim.masterBalls)
+			var left = new List<(BBallType type, Vector2 p)>(_placed);
+			int parked = 0;
+			foreach (var ball in _sim.masterBalls)
 			{
-				Vector2 p = new Vector2(-0.5f, parked);
-				bool found = false;
-				foreach (var placed in _placed)
+				int i = left.FindIndex(b => b.type == ball.type);
+				if (i >= 0)
 				{
-					if (placed.type == ball.type) { p = placed.p; found = true; }
+					layout.balls.Add(left[i].p);
+					left.RemoveAt(i);
 				}
-				if (!found) parked += 0.07f;
-				layout.balls.Add(p);
+				else
+				{
+					layout.balls.Add(new Vector2(-0.4f + 0.07f * (parked % 5), -0.1f - 0.07f * (parked / 5)));
+					parked++;
+				}
 			}
+			return layout;
+		}
+
+		// the layout given to the game through the file that its L key reads
+		internal static void layout(Start _start, BController _match, params (BBallType type, Vector2 p)[] _placed)
+		{
 			using (var writer = new StreamWriter("Layout.bin"))
 			{
-				new XmlSerializer(typeof(BallLayout)).Serialize(writer, layout);
+				new XmlSerializer(typeof(BallLayout)).Serialize(writer, layout(_match.game.sim, _placed));
 			}
 			_start.run("key L");
 		}

@@ -20,23 +20,9 @@ namespace Game.Tests
 			return m;
 		}
 
-		// the balls named where given, the others in a block left of the middle, out of the way
-		static void place(BController _match, params (BBallType type, Vector2 p)[] _placed)
+		static void place(BController _match, params (BBallType, Vector2)[] _placed)
 		{
-			var layout = new BallLayout();
-			int parked = 0;
-			foreach (var ball in _match.game.sim.masterBalls)
-			{
-				Vector2 p = new Vector2(-0.4f + 0.07f * (parked % 5), -0.1f - 0.07f * (parked / 5));
-				bool found = false;
-				foreach (var placed in _placed)
-				{
-					if (placed.type == ball.type) { p = placed.p; found = true; }
-				}
-				if (!found) parked++;
-				layout.balls.Add(p);
-			}
-			_match.setLayout(layout);
+			_match.setLayout(Play.layout(_match.game.sim, _placed));
 		}
 
 		// the player at the table strikes, once any popup is answered; then the balls come to rest
@@ -175,6 +161,51 @@ namespace Game.Tests
 			Assert.Equal(1 - stripes, pot(m, BBallType.pool15));
 			Assert.True(m.getScoreLine(stripes).active);
 			Assert.Same(BBallList.pool8Ball, targets(m, stripes));
+		}
+
+		[Fact]
+		public void ABreakThatRailsNoBallBringsTheReRackPopup()
+		{
+			var m = match(BRules.pool);
+			place(m, (BBallType.cue, new Vector2(0f, 0.1f)), (BBallType.pool1, new Vector2(0f, 0.3f)));
+			int breaker = shoot(m, new Vector2(0f, 1f), 0.1f);
+			Assert.Equal(Words.get("FOUL_FAILED_TO_RAIL_BALL"), m.getMessage());
+			Assert.True(m.getScoreLine(1 - breaker).active);
+			Assert.Equal(Words.get("RERACK"), m.getCurrentPopup().text);
+		}
+
+		[Fact]
+		public void TheEightPottedWhileTheShootersGroupIsOnTheTableLoses()
+		{
+			var m = match(BRules.pool);
+			miss(m);
+			int spots = pot(m, BBallType.pool1);
+			Assert.Equal(spots, pot(m, BBallType.pool8));
+			Assert.True(m.isGameOver());
+			Assert.Same(m.getPlayer(1 - spots), m.getWinner());
+		}
+
+		[Fact]
+		public void TheNinePottedOnAFoulGivesTheGameToTheOtherPlayer()
+		{
+			var m = match(BRules.nineBall);
+			miss(m);
+			// the 9 struck first, when the 1 is on
+			int shooter = pot(m, BBallType.pool9);
+			Assert.True(m.isGameOver());
+			Assert.Same(m.getPlayer(1 - shooter), m.getWinner());
+		}
+
+		[Fact]
+		public void AColourPottedWhileRedsRemainIsPutBackOnItsSpot()
+		{
+			var m = match(BRules.snooker);
+			int shooter = pot(m, BBallType.red);
+			Assert.Equal(shooter, pot(m, BBallType.pink));
+			Assert.True(m.game.sim.hasReds());
+			var pink = m.game.sim.tableBalls.Find(b => b.type == BBallType.pink);
+			Assert.NotNull(pink);
+			Assert.Equal(pink.slot.p, pink.pos);
 		}
 
 		class NineBallPlan : BPlanNineBall

@@ -1,6 +1,4 @@
-using System.IO;
 using BallGame;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -83,22 +81,6 @@ namespace Game.Tests
 			again.run("click Resume", "wait 3");
 			Assert.Equal(players, global::Main.playerProfile.tournament.rounds[0].players);
 			Assert.True(again.main.stateShowTournamentTable.gameObject.activeSelf);
-		}
-
-		[Fact]
-		public void TheDebugKeysWriteAndReadTheBallLayout()
-		{
-			var start = Start.withProfile();
-			var match = Play.exhibition(start, "Nine-ball", "Ruby Hale");
-			Play.untilHumanToPlay(start, match);
-			File.Delete("Layout.bin");
-			start.run("key S");
-			var layout = (BallLayout)new System.Xml.Serialization.XmlSerializer(typeof(BallLayout)).Deserialize(new StringReader(File.ReadAllText("Layout.bin")));
-			Assert.Equal(match.game.sim.masterBalls.Count, layout.balls.Count);
-			Assert.Equal(match.game.sim.getCueBall().pos, layout.balls[match.game.sim.getCueBall().index]);
-
-			Play.layout(start, match, (BBallType.cue, new Vector2(0.2f, 0.3f)));
-			Assert.Equal(new Vector2(0.2f, 0.3f), match.game.sim.getCueBall().pos);
 		}
 	}
 }
