@@ -394,8 +394,7 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 		float halfHeight = halfWidth*myCamera.aspect;
 		if ( backdrop != null) {
 			backdrop.transform.localScale = new Vector3( halfHeight*2f, halfWidth*2f, 1f);
-			// An all-zero quaternion rather than identity; left as is.
-			backdrop.transform.rotation = new Quaternion(0,0,0,0);
+			backdrop.transform.rotation = Quaternion.identity;
 			Vector3 p = myCamera.transform.position;
 			p.z = 5;
 			backdrop.transform.position = p;
@@ -442,6 +441,14 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 	//
 	//-------------------------------------------------
 	public void setDoc( XmlDoc _doc) {
+		// The pages of an earlier document go, as at exit.
+		if ( rContent != null) {
+			Destroy(rContent.gameObject);
+		}
+		if ( rIndex != null) {
+			Destroy(rIndex.gameObject);
+			rIndex = null;
+		}
 		// Cleared so showPage will activate the new content page even if the old one matched.
 		currentPage = null;
 		content = _doc;

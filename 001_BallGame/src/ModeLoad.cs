@@ -385,7 +385,7 @@ public class ModeLoad : Mode,  UiStuff.UiList.OnLineClick
         // last name; e.g. "C:/a/b/" gives "C:/a" and "C:/a" gives "C:/".
         int slashCount = 0;
         bool isSlash = false;
-        for( int i = _folder.Length-1; i >= 0; i-- )
+        for( int i = _folder.TrimEnd('\\', '/').Length-1; i >= 0; i-- )
         {
             char c = _folder[i];
             if( c == '\\' || c == '/' )

@@ -296,7 +296,7 @@ public class MyXml
                 callback.myXmldata(pSegData.data);
                 setPhase(pSegEndName);
             }
-            else if (currentChar == '?')
+            else if (currentChar == '?' || currentChar == '!')
             {
                 setPhase(pComment);
             }

@@ -486,7 +486,9 @@ public class OptionGui : MonoBehaviour, UiList.OnLineClick{
 		public void setValue(int _value){
 			DescOptList d = desc as DescOptList;
 			value = _value;
-			boss.value.text = d.list[value];
+			if(this == boss.currentOption){
+				boss.value.text = d.list[value];
+			}
 			boss.refreshItem(index);
 		}
 		
@@ -608,8 +610,8 @@ public class OptionGui : MonoBehaviour, UiList.OnLineClick{
 			listChanged = true;
 			if(currentOption == opt){
 				opt.end();
+				currentOption = null;
 			}
-			currentOption = null;
 			optList.RemoveAt(index);
 		}
 	}
@@ -672,6 +674,10 @@ public class OptionGui : MonoBehaviour, UiList.OnLineClick{
 		value.text = currentOption.getValueString();
 	}
 	public void refreshItem(int _index){
+		// the rows are all made again at the next Update, this one with them
+		if(listChanged){
+			return;
+		}
 		if(textList== null || optList==null){
 			Debug.Log("woops");
 		}

@@ -321,9 +321,9 @@ public class RDoc : MonoBehaviour {
 
         var x = new XTransform();
         x.p = printPos;
-        // The picture is positioned by its centre, so it is offset by half the range width and
-        // half its height.
-        x.p.x += width * 0.5f;
+        // The picture is positioned by its centre, in the middle of the range and half its
+        // height down.
+        x.p.x = getLineRange().start + width * 0.5f;
         x.p.y -= picHeight * 0.5f;
         x.copyTo(xform);
         xform.localScale = new Vector3(picWidth, picHeight, 1f);

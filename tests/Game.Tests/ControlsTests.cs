@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Example;
 using UnityEngine;
@@ -49,6 +50,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AListWithAScrollBarFollowsTheFingerThatDragsIt()
+		{
+			string data = Directory.CreateTempSubdirectory().FullName;
+			Directory.CreateDirectory(Path.Combine(data, "files"));
+			for (int i = 0; i < 30; i++) File.WriteAllText(Path.Combine(data, "files", "game" + i + ".txt"), "");
+			var c = new Controls(data);
+			var list = c.driver.load.uiList;
+			var scrolled = typeof(UiStuff.UiList).GetField("scrollPixel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			// the finger moves 100 pixels up the list, which moves as far with it
+			c.run("drag files 0 100");
+			Assert.True((float)scrolled.GetValue(list) >= 100f, "scrolled " + scrolled.GetValue(list));
+		}
+
+		[Fact]
 		public void AColourChangedIsSavedAndReadBackAtTheNextStart()
 		{
 			var c = new Controls().skip(2);
@@ -61,7 +76,20 @@ namespace Game.Tests
 		[Fact]
 		public void TheOptionPanelEditsEachKindOfOption()
 		{
-			var c = new Controls().skip(3);
+			var c = new Controls();
+			var panel = c.driver.options;
+			var tables = new List<string> { "Small", "Large" };
+			// a value given before the panel's first Update
+			panel.clearList();
+			panel.optAdd(new OptionGui.DescOptList { key = "Table", list = tables }).setValue(1);
+			c.skip(3);
+			// a row given a value while another is selected, then taken away while the name is edited
+			var table = panel.optAdd(new OptionGui.DescOptList { key = "Table", list = tables });
+			c.run("click Level");
+			table.setValue(1);
+			Assert.Equal("5", panel.value.text);
+			c.run("click Name");
+			panel.optSub(table);
 			c.run("type entry Bob", "click Level", "click +", "click +", "click Rules", "click +", "click Speed", "type entry 7.5", "click Done");
 			Assert.Contains("OptionGui returned Name=Bob Level=7 Rules=Nine-ball Speed=7.5", c.driver.results);
 		}

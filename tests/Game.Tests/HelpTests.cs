@@ -52,5 +52,12 @@ namespace Game.Tests
 			start.run("click Help", "wait 2");
 			Assert.Equal(chosen, pageHeight());
 		}
+
+		[Fact]
+		public void ACommentInTheDocumentIsSkipped()
+		{
+			var doc = XmlDoc.loadText("<Document><body><!-- a note --><t>Hello</t><t>again</t></body></Document>");
+			Assert.Equal(new[] { "Hello", "again" }, doc.document.body.items.ConvertAll(i => ((XmlDoc.TextString)i).text));
+		}
 	}
 }

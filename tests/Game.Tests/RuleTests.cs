@@ -20,13 +20,8 @@ namespace Game.Tests
 			return m;
 		}
 
+		// the balls laid out once any popup is answered, as a re-rack moves them all
 		static void place(BController _match, params (BBallType, Vector2)[] _placed)
-		{
-			_match.setLayout(Play.layout(_match.game.sim, _placed));
-		}
-
-		// the player at the table strikes, once any popup is answered; then the balls come to rest
-		static int shoot(BController _match, Vector2 _direction, float _power)
 		{
 			var input = new BInput();
 			input.reset();
@@ -38,6 +33,13 @@ namespace Game.Tests
 				MatchTests.frame(_match);
 				if (!input.requestorOkay && _match.getCurrentPopup() == null) break;
 			}
+			_match.setLayout(Play.layout(_match.game.sim, _placed));
+		}
+
+		// the player at the table strikes; then the balls come to rest
+		static int shoot(BController _match, Vector2 _direction, float _power)
+		{
+			var input = new BInput();
 			int shooter = _match.getScoreLine(0).active ? 0 : 1;
 			// the aim is taken a frame before the strike, as the person turns before shooting
 			input.reset();
@@ -67,7 +69,7 @@ namespace Game.Tests
 			return shoot(_match, toCorner, 0.3f);
 		}
 
-		// a shot into the top cushion that touches no ball: no foul, and the turn passes
+		// a shot into the top cushion that touches no ball: the turn passes
 		static int miss(BController _match)
 		{
 			place(_match, (BBallType.cue, new Vector2(0f, 0.1f)));
@@ -93,6 +95,9 @@ namespace Game.Tests
 			{
 				var m = match(BRules.pool);
 				miss(m);
+				// a shot that hits no ball is a foul; its message goes after a while
+				Assert.Equal(Words.get("FOUL_FAILED_TO_HIT_BALL"), m.getMessage());
+				while (m.getMessage() != null) MatchTests.frame(m);
 				// the cue ball cuts the 1 into the top right pocket and goes on to send the second
 				// ball into the top left one
 				place(m, (BBallType.cue, new Vector2(0f, 0.1f)), (BBallType.pool1, new Vector2(0.0396f, 0.5396f)), (second, new Vector2(-0.2067f, 0.7172f)));
@@ -185,27 +190,47 @@ namespace Game.Tests
 			Assert.Same(m.getPlayer(1 - spots), m.getWinner());
 		}
 
-		[Fact]
-		public void TheNinePottedOnAFoulGivesTheGameToTheOtherPlayer()
+		static void onItsSpot(BController _match, BBallType _type)
 		{
-			var m = match(BRules.nineBall);
-			miss(m);
-			// the 9 struck first, when the 1 is on
-			int shooter = pot(m, BBallType.pool9);
-			Assert.True(m.isGameOver());
-			Assert.Same(m.getPlayer(1 - shooter), m.getWinner());
+			var ball = _match.game.sim.tableBalls.Find(b => b.type == _type);
+			Assert.NotNull(ball);
+			Assert.Equal(ball.slot.p, ball.pos);
 		}
 
 		[Fact]
-		public void AColourPottedWhileRedsRemainIsPutBackOnItsSpot()
+		public void InNineBallAFoulPassesTheTurnWithTheNineRespottedAndAReRackIsBrokenAgain()
+		{
+			var m = match(BRules.nineBall);
+			// the 9 struck first on the break, when the 1 is on
+			int shooter = pot(m, BBallType.pool9);
+			Assert.False(m.isGameOver());
+			onItsSpot(m, BBallType.pool9);
+			Assert.True(m.getScoreLine(1 - shooter).active);
+			Assert.Equal(Words.get("RERACK"), m.getCurrentPopup().text);
+			// the re-rack taken, a foul on its break brings the popup again
+			Assert.Equal(1 - shooter, pot(m, BBallType.pool9));
+			Assert.Equal(Words.get("RERACK"), m.getCurrentPopup().text);
+			// a shot that hits no ball is a foul
+			Assert.Equal(shooter, miss(m));
+			Assert.Equal(Words.get("FOUL_FAILED_TO_HIT_BALL"), m.getMessage());
+			Assert.True(m.getScoreLine(1 - shooter).active);
+		}
+
+		[Fact]
+		public void AColourPottedWhileRedsRemainOrOnAFoulIsPutBackOnItsSpot()
 		{
 			var m = match(BRules.snooker);
 			int shooter = pot(m, BBallType.red);
 			Assert.Equal(shooter, pot(m, BBallType.pink));
 			Assert.True(m.game.sim.hasReds());
-			var pink = m.game.sim.tableBalls.Find(b => b.type == BBallType.pink);
-			Assert.NotNull(pink);
-			Assert.Equal(pink.slot.p, pink.pos);
+			onItsSpot(m, BBallType.pink);
+
+			// the colours alone: after the miss the yellow is on, and the green struck is a foul
+			var colours = match(BRules.snooker, ("cue", new Vector2(0f, 0.7f)), ("yellow", new Vector2(-0.2f, -0.3f)), ("green", new Vector2(0.2f, -0.3f)));
+			miss(colours);
+			pot(colours, BBallType.green);
+			Assert.Equal(Words.get("FOUL_HIT_WRONG_BALL"), colours.getMessage());
+			onItsSpot(colours, BBallType.green);
 		}
 
 		class NineBallPlan : BPlanNineBall

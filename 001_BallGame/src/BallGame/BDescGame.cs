@@ -1116,7 +1116,7 @@ namespace BallGame
 						// Edges adjacent to the candidate ear share endpoints with it, so the edge
 						// scan starts after ear[2] and stops before reaching ear[0].
 						int index0 = (i + 3) % n;
-						int index2 = (i - 2 + n) % n;
+						int index2 = (i - 1 + n) % n;
 						int stepIndex = index0;
 						while (stepIndex != index2)
 						{
@@ -1417,11 +1417,8 @@ namespace BallGame
 				if (d0 >= 0)
 				{
 					r.Add((Vector3)pt0);
-					if (d1 >= 0)
-					{
-						r.Add((Vector3)pt1);
-					}
-					else
+					// an inside end point is kept as the next edge's start point
+					if (d1 < 0)
 					{
 						float ratio = (-d0) / denom;
 						r.Add((Vector3)Vector2.Lerp(pt0, pt1, ratio));

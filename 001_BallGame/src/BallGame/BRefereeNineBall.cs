@@ -247,6 +247,12 @@ namespace BallGame
             {
                 controller.setMessage(Words.get("FOUL_HIT_WRONG_BALL"));
             }
+            // still armed: the cue ball hit no ball at all
+            else if (firstBallHit)
+            {
+                controller.setMessage(Words.get("FOUL_FAILED_TO_HIT_BALL"));
+                foul = true;
+            }
             else if (isBallPocketed(BBallType.cue))
             {
                 controller.setMessage(Words.get("FOUL_POTTED_WRONG_BALL"));
@@ -262,15 +268,8 @@ namespace BallGame
             {
                 player.fouls++;
                 ballInHand = true;
-                // Potting the nine on a foul hands the game to the opponent.
-                if (isBallPocketed(BBallType.pool9))
-                {
-                    winner = controller.playerList[1 - iPlayer];
-                }
-                else
-                {
-                    swapPlayers = true;
-                }
+                // A nine potted on a foul is put back on its spot below, and the opponent plays.
+                swapPlayers = true;
             }
             else if (isBallPocketed(BBallType.pool9))
             {
@@ -415,6 +414,10 @@ namespace BallGame
             // Respot first, then shuffle, so the shuffle works from the rack layout.
             shuffleBalls();
             ballInHand = true;
+            // the balls are broken again, from the head area, with the one ball on
+            isBreak = breakShot = true;
+            foreach (BPlayer p in controller.playerList)
+                (p as BPlayerNineBall).targetBalls = BBallList.pool1Ball;
         }
 
         internal override void onRequestorOkay()

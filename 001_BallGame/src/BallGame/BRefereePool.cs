@@ -187,9 +187,6 @@ namespace BallGame
         {
             pocketedBalls.Add(_ball);
 
-            // buzz the pocket
-            addPocketEvent(BEffectPocket.Type.goodPocket, _pocket);
-
             // effect colour depends on wether the ball is on the list
             BPlayerPool player = getCurrentPlayer() as BPlayerPool;
             BEffectPocket.Type type = BEffectPocket.Type.badPocket;
@@ -274,6 +271,12 @@ namespace BallGame
             if (foul)
             {
                 message = "FOUL_HIT_WRONG_BALL";
+            }
+            // still armed: the cue ball hit no ball at all
+            else if (firstBallHit)
+            {
+                message = "FOUL_FAILED_TO_HIT_BALL";
+                foul = true;
             }
             else
             {

@@ -506,7 +506,8 @@ namespace BallGame
                         onD = true;
                         break;
                     default:
-                        if (mustRespotColors)
+                        // a colour potted on a foul comes back as well, even in the final colours
+                        if (mustRespotColors || penalty != 0)
                         {
                             respot(ball);
                         }

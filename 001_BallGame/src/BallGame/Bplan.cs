@@ -495,7 +495,7 @@ namespace BallGame
 		}
 
 		/// <summary>
-		/// Runs the search against two copies of the root sim. Both copies are driven only by
+		/// Runs the search against copies of the root sim, one a level. The copies are driven only by
 		/// myOtherCallback, so recursion is limited to shotsAhead levels and no other listeners
 		/// fire during planning.
 		/// </summary>
@@ -504,9 +504,9 @@ namespace BallGame
 			Util.logger ("*****START getShot*****");
 
 			skillLevel = _skillLevel;
-			simLevel = new BSim[2];
+			simLevel = new BSim[shotsAhead + 1];
 
-			for (int i = 0; i < 2; i++)
+			for (int i = 0; i < simLevel.Length; i++)
 			{
 				simLevel [i] = new BSim (rootSim);
 				simLevel [i].callbacks.Clear ();
@@ -1030,7 +1030,7 @@ namespace BallGame
 
 			Vector2 comboDir;
 
-			if (!_pocket.getAimPosition (out comboDir, _cuePos, _sim.getBallRadius ()))
+			if (!_pocket.getAimPosition (out comboDir, _targetBall.pos, _sim.getBallRadius ()))
 			{
 				return null;
 			}

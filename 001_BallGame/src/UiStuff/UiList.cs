@@ -579,6 +579,8 @@ namespace UiStuff {
 
 			if(scrollBar != null) { 
 				scrollBar.value = scrollFrac;
+				// the list's own move of the bar is no move by the user
+				lastScrollBarValue = scrollFrac;
 			}
 		}
 
