@@ -194,6 +194,7 @@ public class ModeColors : Mode, UiList.OnLineClick
         // This runs even when index is negative, in which case items[-1] would throw.
         ColorPreferences.ColorOpt colorData = (items[iPref] as ListItem).pref;
         currentItem.GetComponentInChildren<Text>().text = Words.get("COLOR_" + colorData.name);
+        displayedColor = colorData.color;
         for (int c = 0; c < 3; c++)
         {
             colorLine[c].slider.value = colorData.color[c];

@@ -299,10 +299,10 @@ public class OptionGui : MonoBehaviour, UiList.OnLineClick{
 				string s = boss.inputField.text;
 				if(lastTextInput != s){
 					lastTextInput = s;
-					// TryParse writes 0 into value when it fails, and no refreshItem follows, so
-					// the row can show a stale value until the next change.
-					if(float.TryParse(s, out value)){
-						value = Mathf.Clamp(value, min, max);
+					// text that is not a number yet leaves the last value
+					float typed;
+					if(float.TryParse(s, out typed)){
+						value = Mathf.Clamp(typed, min, max);
 						boss.refreshItem(index);
 					}
 				}
@@ -333,7 +333,7 @@ public class OptionGui : MonoBehaviour, UiList.OnLineClick{
 			boss.upButton.gameObject.SetActive(true);
 			boss.downButton.gameObject.SetActive(true);
 			boss.value.gameObject.SetActive(true);
-			boss.key.text = desc.key;
+			boss.key.text = (desc.longKey != null) ? desc.longKey : desc.key;
 			boss.value.text = "" + value;
 		}
 		override public void end(){
@@ -376,7 +376,7 @@ public class OptionGui : MonoBehaviour, UiList.OnLineClick{
 			boss.upButton.gameObject.SetActive(true);
 			boss.downButton.gameObject.SetActive(true);
 			boss.value.gameObject.SetActive(true);
-			boss.key.text = desc.key;
+			boss.key.text = (desc.longKey != null) ? desc.longKey : desc.key;
 			boss.value.text = "" + value;
 			fValue = value;
 			moveSpeed = 0;

@@ -591,6 +591,7 @@ public class RDoc : MonoBehaviour {
         }
         borderStack.Push(item.border == null ? borderStack.Peek() : item.border);
         var oldX = printPos.x;
+        var oldLineScale = lineScale;
         setLineScale(item.lineScale);
         var height = getLineHeight();
         var r = new LineRange(getLineRange());
@@ -616,6 +617,7 @@ public class RDoc : MonoBehaviour {
         printPos.x = oldX;
         popLineRange();
         borderStack.Pop();
+        setLineScale(oldLineScale);
     }
 
     public bool tryGetItemY(out float y, XmlDoc.Item item) {

@@ -1577,6 +1577,7 @@ namespace BallGame
 
 						minCushion = testCushion;
 						hardStop = false;
+						endInPot = false;
 					}
 					
 					float deltaBallLeft = testDis;

@@ -109,11 +109,12 @@ namespace UiStuff {
 		}
 
 		/// <summary>
-		/// Takes ownership of _items: the old items are unparented but not destroyed, and the
-		/// scroll and coast state goes back to the top.
+		/// Takes ownership of _items: the old items are unparented but not destroyed, the
+		/// scroll and coast state goes back to the top, and no line is selected.
 		/// </summary>
 		public void setList(List<Item> _items) {
 			init();
+			selectionIndex = -1;
 			iScrollHistory = 0;
 			coastSpeed = 0; wasDragging = false;
 			scrollFrac = 0;
@@ -515,6 +516,8 @@ namespace UiStuff {
 							coastSpeed = 0;
 						}
 					}
+					// the next drag keeps samples of its own
+					iScrollHistory = 0;
 				}
 			} else {
 				if(!scrolledViaScrollBar) {
