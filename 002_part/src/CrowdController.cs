@@ -158,9 +158,8 @@ public class CrowdController : MonoBehaviour {
                 if( dice.range(1,100) > density )
                     continue;
 
-                // With count 1 this divides zero by zero, so the single person gets a NaN
-                // position.
-                float fraction = (float)i / (float)(count-1);
+                // A single person sits in the middle of the row.
+                float fraction = count > 1 ? (float)i / (float)(count-1) : 0.5f;
                 var go = GameObject.Instantiate(personPrefab);
                 go.layer = LayerMask.NameToLayer("stadium");
                 go.transform.parent = gameObject.transform;

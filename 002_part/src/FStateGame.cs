@@ -284,7 +284,7 @@ public class FStateGame : FState
             XmlSerializer serializer = new XmlSerializer(typeof(BallLayout));
             try
             {
-                TextReader reader = new StreamReader("Layout.bin");
+                using TextReader reader = new StreamReader("Layout.bin");
                 layout = (BallLayout)serializer.Deserialize(reader);
                 reader.Close();
             }

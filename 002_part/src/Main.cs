@@ -366,7 +366,6 @@ public class Main : MonoBehaviour {
                 {
                     playerProfile.tournamentInProgress = true;
                     initTournamentGame();
-                    startTournamentGame();
                     moveToPlayerGame();
                     setState(stateShowTournamentTable);
                 }

@@ -106,7 +106,7 @@ public class Options {
     System.Xml.Serialization.XmlSerializer reader = 
         new System.Xml.Serialization.XmlSerializer(typeof(Options));
     try {
-      System.IO.TextReader file = new System.IO.StreamReader(Application.persistentDataPath + "/" + fileName);
+      using System.IO.TextReader file = new System.IO.StreamReader(Application.persistentDataPath + "/" + fileName);
       options = (Options)reader.Deserialize(file);
       file.Close();
     } catch (System.Exception) {
@@ -221,7 +221,7 @@ public class PlayerProfile {
     System.Xml.Serialization.XmlSerializer reader = 
         new System.Xml.Serialization.XmlSerializer(typeof(PlayerProfile));
     try {
-      System.IO.TextReader file = new System.IO.StreamReader(path);
+      using System.IO.TextReader file = new System.IO.StreamReader(path);
       profile = (PlayerProfile)reader.Deserialize(file);
       file.Close();
       profile.fileName = _fileName;

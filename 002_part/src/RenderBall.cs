@@ -27,7 +27,7 @@ public class RenderBall : MonoBehaviour {
   private TrailRenderer currentSkid;
   private bool useBillboard;
   private bool usePath;
-  private bool useSparks;
+  private bool useSparks = true;
 
   private Vector3 camPos;
   private Vector3 camUp;
@@ -127,6 +127,7 @@ public class RenderBall : MonoBehaviour {
 
 	void Update () {
     updateTrail();
+    updateSkids();
     if (useSparks) {
       updateSparks();
     }

@@ -60,13 +60,17 @@ namespace Game.Tests
 			Assert.Equal(0.95f * 0.95f, match.getCurrentInput().power, 2);
 			var render = start.main.stateGame.renderGame;
 			var before = new List<RenderCollision>(render.gameObject.GetComponentsInChildren<RenderCollision>(false));
-			start.run("key Space");
+			// with the trails on, the balls struck throw sparks
+			start.run("click Trails", "key Space");
 			RenderCollision effect = null;
+			bool sparks = false;
 			for (int i = 0; i < 60 && effect == null; i++)
 			{
 				start.run("wait 1");
 				effect = System.Array.Find(render.gameObject.GetComponentsInChildren<RenderCollision>(false), e => !before.Contains(e));
+				sparks |= System.Array.Exists(render.gameObject.GetComponentsInChildren<RenderBall>(false), b => b.sparks.isPlaying);
 			}
+			Assert.True(sparks);
 			Assert.True(match.areBallMoving());
 			// the first collision effect of the shot lasts its life, 150 frames
 			start.run("wait 140");
