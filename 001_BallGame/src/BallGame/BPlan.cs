@@ -22,17 +22,17 @@ namespace BallGame
 				// Reflects a point across the mirror line through position: subtract twice its
 				// signed distance along inwardNormal. For example, a point 0.1 inside the line
 				// ends up 0.1 outside it.
-				Vector2 vector = _pos - this.position;
-				float num = Vector2.Dot(vector, this.inwardNormal);
-				return _pos - 2f * num * this.inwardNormal;
+				Vector2 offset = _pos - this.position;
+				float distance = Vector2.Dot(offset, this.inwardNormal);
+				return _pos - 2f * distance * this.inwardNormal;
 			}
 
 			internal Vector2 applyDirection(Vector2 _dir)
 			{
 				// Reflects a direction by flipping its inwardNormal component. The component along
 				// the cushion is kept, so speed is unchanged.
-				float num = Vector2.Dot(_dir, this.inwardNormal);
-				return _dir - 2f * num * this.inwardNormal;
+				float component = Vector2.Dot(_dir, this.inwardNormal);
+				return _dir - 2f * component * this.inwardNormal;
 			}
 		}
 
@@ -114,18 +114,18 @@ namespace BallGame
 			/// </summary>
 			private void findNextSequence()
 			{
-				bool flag = true;
-				// With bounces == 0 the loop does not run, so flag stays true. The first step
+				bool allAtLast = true;
+				// With bounces == 0 the loop does not run, so allAtLast stays true. The first step
 				// after the empty sequence therefore moves to length 1.
 				for (int i = 0; i < this.bounces; i++)
 				{
 					if (this.index[i] != this.allMirrors.Count - 1)
 					{
-						flag = false;
+						allAtLast = false;
 						break;
 					}
 				}
-				if (flag)
+				if (allAtLast)
 				{
 					this.bounces++;
 					if (this.bounces == this.maxBounces)
@@ -184,7 +184,7 @@ namespace BallGame
 				random
 			}
 
-			internal BPlan.Shot.Type type = BPlan.Shot.Type.random;
+			internal Shot.Type type = Shot.Type.random;
 
 			internal BSphere ball;
 
@@ -192,7 +192,7 @@ namespace BallGame
 
 			internal Vector2 cueVel;
 
-			internal BPlan.Shot followShot;
+			internal Shot followShot;
 		}
 
 		private class PotPosition
@@ -219,7 +219,7 @@ namespace BallGame
 				{
 					this.encounter[i] = default(Encounter);
 					this.encounter[i].touch = false;
-					this.encounter[i].closestSq = 3.40282347E+38f;
+					this.encounter[i].closestSq = float.MaxValue;
 				}
 			}
 		}
@@ -280,7 +280,7 @@ namespace BallGame
 		/// Stops the simulation at the first foul: the first contact is not a target type, or a
 		/// non-target ball is pocketed. It also records the type of a legally potted target.
 		/// </summary>
-		public class MyOtherCallback : BIEventCallback
+		public class FoulCheckCallback : BIEventCallback
 		{
 			private bool firstHit;
 
@@ -375,7 +375,7 @@ namespace BallGame
 		/// <summary>
 		/// Ends the simulation at the first ball contact and records which non-cue ball was struck.
 		/// </summary>
-		public class MyCallback : BIEventCallback
+		public class FirstHitCallback : BIEventCallback
 		{
 			private BSphere ballHit;
 
@@ -458,7 +458,7 @@ namespace BallGame
 
 		private DalviLin.XDice dice;
 
-		private MyOtherCallback myOtherCallback = new MyOtherCallback();
+		private FoulCheckCallback foulCheckCallback = new FoulCheckCallback();
 
 		private const int maxPathPoints = 4;
 
@@ -496,10 +496,10 @@ namespace BallGame
 
 		/// <summary>
 		/// Runs the search against copies of the root sim, one a level. The copies are driven only by
-		/// myOtherCallback, so recursion is limited to shotsAhead levels and no other listeners
+		/// foulCheckCallback, so recursion is limited to shotsAhead levels and no other listeners
 		/// fire during planning.
 		/// </summary>
-		internal BPlan.CueInput getShot(BBallType[] nextTypes, int _skillLevel)
+		internal CueInput getShot(BBallType[] nextTypes, int _skillLevel)
 		{
 			Util.logger ("*****START getShot*****");
 
@@ -510,22 +510,22 @@ namespace BallGame
 			{
 				simLevel [i] = new BSim (rootSim);
 				simLevel [i].callbacks.Clear ();
-				simLevel [i].callbacks.Add (myOtherCallback);
+				simLevel [i].callbacks.Add (foulCheckCallback);
 			}
 
 			this.iSimLevel = 0;
 			this.outOfTime = false;
-			// Restarts the stopwatch. timeCheck measures the 5000 limit from this point, in the
+			// Restarts the stopwatch. timeCheck measures the maxTime limit from this point, in the
 			// units click returns.
 			this.stopwatch.click(true);
 
-			BPlan.Shot bestShot = this.getBestShot(nextTypes);
+			Shot bestShot = this.getBestShot(nextTypes);
 
 			float time = stopwatch.click (true);
 			Util.logger ("getBestShot(): " + time + " secs");
 
 			string s = "Shot: ";
-			for (BPlan.Shot sh = bestShot; sh != null; sh = sh.followShot)
+			for (Shot sh = bestShot; sh != null; sh = sh.followShot)
 			{
 				s += sh.type + " " + (sh.ball != null ? sh.ball.type.ToString () : "-") + ", ";
 			}
@@ -533,7 +533,7 @@ namespace BallGame
 			Util.logger (s);
 			calls++;
 
-			BPlan.CueInput cueInput = new BPlan.CueInput();
+			CueInput cueInput = new CueInput();
 			cueInput.direction = bestShot.cueVel;
 			float mag = bestShot.cueVel.magnitude;
 
@@ -565,7 +565,7 @@ namespace BallGame
 
 			float time = stopwatch.click (false);
 
-			this.outOfTime = time > 5000f;
+			this.outOfTime = time > maxTime;
 			if (this.outOfTime)
 			{
 				Util.logger ("Aborting as time = " + time);
@@ -594,13 +594,13 @@ namespace BallGame
 		/// Tries glancing hits on each target at 8 speeds and keeps the one with the best merit.
 		/// Returns null only when no target has a clear path to either side.
 		/// </summary>
-		private BPlan.ShotInfo getSafetyShot (BBallType[] targetTypes, BBallType[] opponentTypes, BSim _sim)
+		private ShotInfo getSafetyShot (BBallType[] targetTypes, BBallType[] opponentTypes, BSim _sim)
 		{
-			ShotInfo bestShotInfo = new BPlan.ShotInfo ();
+			ShotInfo bestShotInfo = new ShotInfo ();
 			float bestMerit = float.MinValue;
 			BSim sim = new BSim (_sim);
 			List<BSphere> targetList = getTargetList (targetTypes, sim);
-			SimEventListener listener = new BPlan.SimEventListener ();
+			SimEventListener listener = new SimEventListener ();
 			sim.callbacks.Add (listener);
 
 			List<Vector2> startPositionList = new List<Vector2> ();
@@ -656,7 +656,7 @@ namespace BallGame
 
 					for (int i = 0; i < safetyShotSteps; i++)
 					{
-						float f = (float)i / (float)(safetyShotSteps - 1);
+						float f = (float)i / (safetyShotSteps - 1);
 						float speed = Mathf.Lerp(minSpeed, maxSpeed, f);
 						Vector2 cueStartVel = dir * speed;
 						
@@ -748,7 +748,7 @@ namespace BallGame
 			return bestShotInfo;
 		}
 
-		private BPlan.Shot getBestShot (BBallType[] wantedTypes)
+		private Shot getBestShot (BBallType[] wantedTypes)
 		{
 			Shot bestShot = new Shot ();
 
@@ -864,23 +864,23 @@ namespace BallGame
 					float f = Util.getLoopFraction (i, test);
 					float cueVel = Mathf.Lerp (nMinCueVel, nMaxCueVel, f);
 
-					this.myOtherCallback.reset (wantedTypes);
+					this.foulCheckCallback.reset (wantedTypes);
 					testSim.copyFrom (sim);
 					input.vel = dirForAim * cueVel;
 					testSim.applyCueInput (input);
-					while (testSim.areBallsMoving () && !this.myOtherCallback.isFinished ())
+					while (testSim.areBallsMoving () && !this.foulCheckCallback.isFinished ())
 					{
 						testSim.updateFrame ();
 					}
 
 					// Samples that foul or pot nothing are dropped. If every sample is dropped,
 					// this pot position is skipped.
-					if (this.myOtherCallback.committedFoul () || !this.myOtherCallback.didPocketTarget ())
+					if (this.foulCheckCallback.committedFoul () || !this.foulCheckCallback.didPocketTarget ())
 					{
 						continue;
 					}
 
-					BBallType[] types = getNextTypes (wantedTypes, testSim, myOtherCallback.getPottedType());
+					BBallType[] types = getNextTypes (wantedTypes, testSim, foulCheckCallback.getPottedType());
 
 					Shot followShot = getBestShot(types);
 					// The speed kept is the one whose best follow shot has the highest merit. The
@@ -934,8 +934,8 @@ namespace BallGame
 						bestShot.type = Shot.Type.snookerEscape;
 						bestShot.merit = 0;
 						bestShot.cueVel = escapeShot.cueStartVel;
-						// For one draw in four, the escape speed goes up by 20%, assuming
-						// dice.range has an exclusive upper bound.
+						// For one draw in five (range includes both ends), the escape speed
+						// goes up by 20%.
 						if (dice.range(0, 4) < 1)
 						{
 							bestShot.cueVel *= 1.2f;
@@ -974,14 +974,14 @@ namespace BallGame
 		/// Searches up to 3 cushion bounces, shortest first, and returns the first touch shot that
 		/// works. On timeout it returns bestInfo, which is empty and was never filled in.
 		/// </summary>
-		private BPlan.ShotInfo getSnookerEscapeShot (Vector2 _cuePos, BBallType[] _nextTypes, BSim _sim)
+		private ShotInfo getSnookerEscapeShot (Vector2 _cuePos, BBallType[] _nextTypes, BSim _sim)
 		{
-			this.mirrorEnum.start(this.mirrorList, 4);
+			this.mirrorEnum.start(this.mirrorList, maxBounces);
 			BSim testSim = new BSim(_sim);
 
 			List<BSphere> targetList = getTargetList(_nextTypes, testSim);
 				
-			ShotInfo bestInfo = new BPlan.ShotInfo();
+			ShotInfo bestInfo = new ShotInfo();
 			while (!this.mirrorEnum.isFinished())
 			{
 				List<Mirror> mirrors	= this.mirrorEnum.next();
@@ -1022,9 +1022,9 @@ namespace BallGame
 			return targets;
 		}
 
-		private BPlan.ShotInfo getPocketShot (Vector2 _cuePos, BSphere _targetBall, BDescPocket _pocket, BSim _sim)
+		private ShotInfo getPocketShot (Vector2 _cuePos, BSphere _targetBall, BDescPocket _pocket, BSim _sim)
 		{
-			ShotInfo si = new BPlan.ShotInfo ();
+			ShotInfo si = new ShotInfo ();
 			si.targetBall = _targetBall;
 			si.cueStartPos = _cuePos;
 
@@ -1103,13 +1103,13 @@ namespace BallGame
 		}
 		 
 		/// <summary>
-		/// The name says radSq, but the value is a plain distance of 2.05 radii, compared with
-		/// unsquared distances. The cue ball and _targetBall are ignored. Past either end of the
+		/// A ball nearer than 2.05 radii to the segment blocks it. The cue ball and _targetBall are
+		/// ignored. Past either end of the
 		/// segment, the distance is taken to that endpoint.
 		/// </summary>
 		private bool isPathBlocked(Vector2 _start, Vector2 _end, BSim _sim, BSphere _targetBall)
 		{
-			float radSq = 2.05f * _sim.getBallRadius ();
+			float clearance = 2.05f * _sim.getBallRadius ();
 
 			Vector2 dir = _end - _start;
 			float mag = dir.magnitude;
@@ -1134,7 +1134,7 @@ namespace BallGame
 				if (proj <= 0)
 				{
 					float d = to_ball.magnitude;
-					if (d < radSq)
+					if (d < clearance)
 					{
 						return true;
 					}	
@@ -1144,8 +1144,8 @@ namespace BallGame
 				if (proj >= mag)
 				{
 					to_ball = b.pos - _end;
-					float magSq = to_ball.magnitude;
-					if (magSq < radSq)
+					float d = to_ball.magnitude;
+					if (d < clearance)
 					{
 						return true;
 					}	
@@ -1154,7 +1154,7 @@ namespace BallGame
 
 				Vector2 to_line = to_ball - proj * dir;	// shortest track from (p to line)
 				float ld = to_line.magnitude;
-				if (ld < radSq)
+				if (ld < clearance)
 				{
 					return true;
 				}	
@@ -1167,9 +1167,9 @@ namespace BallGame
 			return 1;
 		}
 			
-		private BPlan.ShotInfo getTouchShot (Vector2 _cuePos, BSphere _targetBall, BSim _sim, int _nSteps)
+		private ShotInfo getTouchShot (Vector2 _cuePos, BSphere _targetBall, BSim _sim, int _nSteps)
 		{
-			ShotInfo result = new BPlan.ShotInfo ();
+			ShotInfo result = new ShotInfo ();
 			result.cueStartPos = _cuePos;
 			result.targetBall = _targetBall;
 
@@ -1272,7 +1272,7 @@ namespace BallGame
 			Vector2 dir	 = _end	- _start;
 			float mag = dir.magnitude;
 			dir *= 1/mag;
-			float radSq = rootSim.getBallRadius () * 2.05f;
+			float clearance = rootSim.getBallRadius () * 2.05f;
 
 			for (int mCount = 0; mCount <= _mirrorList.Count; mCount++)
 			{
@@ -1294,7 +1294,7 @@ namespace BallGame
 					if (proj <= 0)
 					{
 						float d = to_ball.magnitude;
-						if (d < radSq)
+						if (d < clearance)
 						{
 							return true;
 						}	
@@ -1305,7 +1305,7 @@ namespace BallGame
 					{
 						to_ball = b - _end;
 						float d = to_ball.magnitude;
-						if (d < radSq)
+						if (d < clearance)
 						{
 							return true;
 						}	
@@ -1314,7 +1314,7 @@ namespace BallGame
 
 					Vector2 to_line = to_ball - proj * dir;	// shortest track from (p to line)
 					float ld = to_line.magnitude;
-					if (ld < radSq)
+					if (ld < clearance)
 					{
 						return true;
 					}	
@@ -1374,9 +1374,9 @@ namespace BallGame
 			return true;
 		}
 
-		private BPlan.ShotInfo getTouchShot (Vector2 cuePos, BSphere target, BSim _sim, List<Mirror> mirrors)
+		private ShotInfo getTouchShot (Vector2 cuePos, BSphere target, BSim _sim, List<Mirror> mirrors)
 		{
-			ShotInfo result = new BPlan.ShotInfo ();
+			ShotInfo result = new ShotInfo ();
 
 			// target pos as bounced by current mirrors
 			Vector2 targetPos = getMirroredPosition (target.pos, mirrors);
@@ -1449,9 +1449,8 @@ namespace BallGame
 			float[] sol = XMaths.solveQuadratic (a, b, c);
 
 			best = float.MaxValue;
-			foreach (float v in sol)
+			foreach (float t in sol)
 			{
-				float t = (float)v;
 				if (t < 0)
 				{
 					continue;
@@ -1467,19 +1466,20 @@ namespace BallGame
 
 		/// <summary>
 		/// Distance along dir until the ball centre is one radius from the cushion line. The
-		/// cushion's length is not checked. Only movement toward the cushion, dun &lt; 0, counts.
+		/// cushion's length is not checked. Only movement toward the cushion, dirDotNormal &lt; 0,
+		/// counts.
 		/// </summary>
 		private bool getMoveTouchCushion (out float t, Vector2 pos, Vector2 dir, BCushionStraight cushion)
 		{
 			t = 0;
-			float dun = Vector2.Dot (dir, cushion.normal);
-			if (dun >= 0)
+			float dirDotNormal = Vector2.Dot (dir, cushion.normal);
+			if (dirDotNormal >= 0)
 			{
 				return false;
 			}
 			float offsetRadius = rootSim.getBallRadius ();
 
-			t = (offsetRadius - Vector2.Dot (pos - cushion.v0, cushion.normal)) / dun;
+			t = (offsetRadius - Vector2.Dot (pos - cushion.v0, cushion.normal)) / dirDotNormal;
 			return t > 0;
 		}
 
@@ -1496,8 +1496,8 @@ namespace BallGame
 				return path;
 			}
 
-			Vector2 driX = vel * (1 /speed);
-			Vector2 driX0 = new Vector2 (1, 0);
+			Vector2 dir = vel * (1 /speed);
+			Vector2 bounceDir = new Vector2 (1, 0);
 
 			float offsetRadius = 2.05f * rootSim.getBallRadius ();
 			float ballDis_0 = rootSim.getBallDistance (speed);
@@ -1520,7 +1520,7 @@ namespace BallGame
 					}
 
 					float d;
-					if (!this.getMoveTouchBall (out d, pos, driX, s.pos, offsetRadius))
+					if (!this.getMoveTouchBall (out d, pos, dir, s.pos, offsetRadius))
 					{
 						continue;
 					}
@@ -1536,7 +1536,7 @@ namespace BallGame
 				foreach (BDescPocket pocket in pocketList)
 				{
 					float d;
-					if (!this.getMoveTouchBall (out d, pos, driX, pocket.pos, pocket.radius))
+					if (!this.getMoveTouchBall (out d, pos, dir, pocket.pos, pocket.radius))
 					{
 						continue;
 					}
@@ -1562,7 +1562,7 @@ namespace BallGame
 						}
 						
 						float d;
-						if (!this.getMoveTouchCushion (out d, pos, driX, testCushion))
+						if (!this.getMoveTouchCushion (out d, pos, dir, testCushion))
 						{
 							continue;
 						}
@@ -1573,7 +1573,7 @@ namespace BallGame
 
 						testDis = d;
 
-						this.getMoveTouchCushion (out d, pos, driX, testCushion);
+						this.getMoveTouchCushion (out d, pos, dir, testCushion);
 
 						minCushion = testCushion;
 						hardStop = false;
@@ -1583,11 +1583,11 @@ namespace BallGame
 					float deltaBallLeft = testDis;
 					if (minCushion != null)
 					{
-						float cos = Vector2.Dot (driX, minCushion.normal);
-						driX0 = driX - 2 * cos * minCushion.normal;
+						float cos = Vector2.Dot (dir, minCushion.normal);
+						bounceDir = dir - 2 * cos * minCushion.normal;
 					}
 					
-					pos += driX * testDis;
+					pos += dir * testDis;
 					path.Add (pos);
 
 					ballDis -= deltaBallLeft;
@@ -1595,7 +1595,7 @@ namespace BallGame
 					{
 						break;
 					}
-					driX = driX0;
+					dir = bounceDir;
 					prevCushionStraight = minCushion;
 				}
 			}
@@ -1638,7 +1638,7 @@ namespace BallGame
 			return _path [_path.Count - 1];
 		}
 
-		private Vector2 getCueVelocity(BPlan.ShotInfo si, float exitDistance)
+		private Vector2 getCueVelocity(ShotInfo si, float exitDistance)
 		{
 			float vel2ExitMax = rootSim.getBallSpeed (exitDistance);
 
@@ -1664,7 +1664,7 @@ namespace BallGame
 			return cueDir * postSqrt;
 		}
 
-		private void getExitDistanceRange(out float minDis, out float maxDis, BPlan.ShotInfo si)
+		private void getExitDistanceRange(out float minDis, out float maxDis, ShotInfo si)
 		{
 			// The shortest exit run comes from the planned exit speed. The longest comes from a
 			// full-power cue, slowed by drag up to contact and then projected onto the exit
@@ -1775,13 +1775,13 @@ namespace BallGame
 						continue;
 					}
 
-					Vector2 dun;
-					if (!pocket.getAimPosition (out dun, sphere.pos, r))
+					Vector2 aimPos;
+					if (!pocket.getAimPosition (out aimPos, sphere.pos, r))
 					{
 						continue;
 					}
 
-					if (isPathBlocked (sphere.pos, dun, sim, sphere))
+					if (isPathBlocked (sphere.pos, aimPos, sim, sphere))
 					{
 						continue;
 					}
@@ -1802,18 +1802,18 @@ namespace BallGame
 		/// each pot position it records how close the cue path comes to it before the first ball
 		/// contact, then refines the local minima.
 		/// </summary>
-		private Shot getBestShot2(Vector2 _cuePos, BBallType[] _nextTypes, BSim _sim, int _depth)
+		private Shot getSweepShot(Vector2 _cuePos, BBallType[] _nextTypes, BSim _sim, int _depth)
 		{
 			string	s = "*************************";
-			s	 += "\ngetBestShot2 (" + calls + ")";
+			s	 += "\ngetSweepShot (" + calls + ")";
 
 
 			BSim testSim = new BSim(_sim);
 			testSim.callbacks.Clear ();
-			BPlan.MyCallback cb	 = new MyCallback();
+			FirstHitCallback cb	 = new FirstHitCallback();
 			testSim.callbacks.Add(cb);
 			List<BSphere> targetList	 = getTargetList(_nextTypes, testSim);
-			List<BPlan.PotPosition> potPositions	 = this.getPotPositions (testSim, targetList);
+			List<PotPosition> potPositions	 = this.getPotPositions (testSim, targetList);
 			s	 += "\ncan hit (" + potPositions.Count + ") target balls";
 
 			BSimCueInput cueInput = new BSimCueInput ();
@@ -1821,7 +1821,7 @@ namespace BallGame
 			XRange2 tableArea	 = testSim.getDescGame().getTableArea ();
 			float cueSpeed	 = testSim.getBallSpeed (tableArea.getSize ().magnitude * 4);
 
-			BPlan.ContactInfo[] contactInfos = new BPlan.ContactInfo[turnSteps];
+			ContactInfo[] contactInfos = new ContactInfo[turnSteps];
 
 			float spacing = 2*XConstants.PI/turnSteps;
 
@@ -1836,7 +1836,7 @@ namespace BallGame
 				testSim.applyCueInput(cueInput);
 				cb.reset();
 
-				BPlan.ContactInfo closest = new BPlan.ContactInfo(potPositions.Count);
+				ContactInfo closest = new ContactInfo(potPositions.Count);
 				Vector2 pos	 = testSim.getCuePos();
 
 				while (testSim.areBallsMoving() && !cb.isFinished())
@@ -1856,7 +1856,7 @@ namespace BallGame
 				contactInfos[i] = closest;
 			}
 
-			Shot	 bestShot	 = new BPlan.Shot();
+			Shot	 bestShot	 = new Shot();
 			float mins	 = float.MaxValue;
 			for (int j1 = 0; j1 < potPositions.Count; j1++)
 			{
@@ -1864,7 +1864,7 @@ namespace BallGame
 
 				for (int i = 0; i < turnSteps; i++)
 				{
-					BPlan.Encounter closest = contactInfos[i].encounter[j1];
+					Encounter closest = contactInfos[i].encounter[j1];
 					float closestSq = closest.closestSq;
 
 					// Only directions that pass within 0.01 of a pot position (squared 0.0001),
@@ -1874,8 +1874,8 @@ namespace BallGame
 						continue;
 					}
 
-					BPlan.Encounter previousClosest = contactInfos[(i - 1 + turnSteps) % turnSteps].encounter[j1];
-					BPlan.Encounter nextClosest = contactInfos[(i + 1) % turnSteps].encounter[j1];
+					Encounter previousClosest = contactInfos[(i - 1 + turnSteps) % turnSteps].encounter[j1];
+					Encounter nextClosest = contactInfos[(i + 1) % turnSteps].encounter[j1];
 					float s0	 = previousClosest.closestSq;
 					float s2	 = nextClosest.closestSq;
 
@@ -1976,7 +1976,7 @@ namespace BallGame
 			{
 				return bestShot;
 			}
-			return new BPlan.Shot ();
+			return new Shot ();
 		}
 	}
 }
