@@ -55,7 +55,7 @@ namespace BallGame
 		// extra
 		//-----------------------
 		public String name = "?";
-		public int rules = -1;
+		public int rules = BRules.none;
 		public List<BCorner> cornerList = new List<BCorner>();
 		public List<BSlot> slotList = new List<BSlot>();
 		public List<BMarkArc> markArcList = new List<BMarkArc>();
@@ -102,11 +102,7 @@ namespace BallGame
 				slot = new BSlot();
 				slot.descBall = new BDescBall(BDescBall.getBallType(b.name));
 
-				Vector2 pLocal;
-
-				pLocal = b.p;
-
-				slot.p = pLocal;
+				slot.p = b.p;
 				slotList.Add(slot);
 			}
 
@@ -136,7 +132,7 @@ namespace BallGame
 					cushion.length = cushion.paralell.magnitude;
 					if (cushion.length == 0.0f)
 					{
-						Util.logger(("ERROR: Zero length edge (" + meshName + ")"));
+						Util.logger("ERROR: Zero length edge (" + meshName + ")");
 					}
 					else
 					{
@@ -238,11 +234,11 @@ namespace BallGame
 		//---------------------------------------------------------------------------------------------------------------
 		static public int getRules(string _name)
 		{
-			if (_name == "NINE_BALL") return 2;
-			if (_name == "POOL") return 1;
-			if (_name == "SNOOKER") return 0;
+			if (_name == "NINE_BALL") return BRules.nineBall;
+			if (_name == "POOL") return BRules.pool;
+			if (_name == "SNOOKER") return BRules.snooker;
 			Debug.Log ("ERROR: rules not found(" + _name + ")");
-			return 0;
+			return BRules.snooker;
 		}
 
 		//---------------------------------------------------------------------------------------------------------------
@@ -250,9 +246,9 @@ namespace BallGame
 		{
 			switch(_rules)
 			{
-				case 0: return "SNOOKER";
-				case 1: return "POOL";
-				case 2: return "NINE_BALL";
+				case BRules.snooker: return "SNOOKER";
+				case BRules.pool: return "POOL";
+				case BRules.nineBall: return "NINE_BALL";
 			}
 			return "?";
 		}
@@ -287,22 +283,22 @@ namespace BallGame
 
 			r.reset();
 
-			foreach (BCushionArc pocket in cushionArcList)
+			foreach (BCushionArc arc in cushionArcList)
 			{
-				Vector2 ptRad = new Vector2(pocket.radius, pocket.radius);
-				r.update(pocket.center - ptRad);
-				r.update(pocket.center + ptRad);
+				Vector2 ptRad = new Vector2(arc.radius, arc.radius);
+				r.update(arc.center - ptRad);
+				r.update(arc.center + ptRad);
 			}
 
 			chopCushionArc = new BChop(r, squareSize, cushionArcList.Count);
 
 			for (int i = 0; i < cushionArcList.Count; i++)
 			{
-				BCushionArc pocket = cushionArcList[i];
+				BCushionArc arc = cushionArcList[i];
 				r.reset();
-				Vector2 ptRad = new Vector2(pocket.radius, pocket.radius);
-				r.update(pocket.center - ptRad);
-				r.update(pocket.center + ptRad);
+				Vector2 ptRad = new Vector2(arc.radius, arc.radius);
+				r.update(arc.center - ptRad);
+				r.update(arc.center + ptRad);
 				chopCushionArc.addItem(i, r);
 			}
 
@@ -487,7 +483,7 @@ namespace BallGame
 
 			for (int i = 0; i < sides; i++)
 			{
-				float angle = (float)i * Mathf.PI * 2.0f / (float)sides;
+				float angle = i * Mathf.PI * 2.0f / sides;
 				BCorner corner = new BCorner();
 				cornerList.Add(corner);
 				corner.type = BCorner.Type.pocket;
@@ -561,7 +557,7 @@ namespace BallGame
 		void makeSnooker(bool _mini)
 		{
 			name = _mini ? "Mini-Snooker" : "Snooker";
-			rules = 0;
+			rules = BRules.snooker;
 			ballRadius = 1.476378f;
 
 			float w = 70.0f;
@@ -630,7 +626,7 @@ namespace BallGame
 			{
 				// Copies the corner pattern round the centre, rotating it by a 1/_repeatCount turn
 				// each time.
-				float ratio = (float)j / (float)(_repeatCount);
+				float ratio = (float)j / _repeatCount;
 				float angle = ratio * Mathf.PI * 2f;
 				float c = Mathf.Cos(angle);
 				float s = Mathf.Sin(angle);
@@ -655,7 +651,7 @@ namespace BallGame
 
 			for (int i = 0; i < n; i++)
 			{
-				float ratio = (float)i / (float)(n);
+				float ratio = (float)i / n;
 				float angle = ratio * Mathf.PI * 2f;
 
 				float c = Mathf.Cos(-angle);
@@ -677,7 +673,7 @@ namespace BallGame
 
 			for (int i = 0; i < _sides; i++)
 			{
-				float ratio = (float)i / (float)(_sides);
+				float ratio = (float)i / _sides;
 				float angle = ratio * Mathf.PI * 2f;
 
 				float c = Mathf.Cos(-angle);
@@ -695,7 +691,7 @@ namespace BallGame
 		void makeSnookerHex()
 		{
 			name = "HexSnooker";
-			rules = 0;
+			rules = BRules.snooker;
 
 			ballRadius = 1.476378f;
 
@@ -796,7 +792,7 @@ namespace BallGame
 		void makePool(bool _mini)
 		{
 			name = _mini ? "Mini-Pool" : "Pool";
-			rules = 1;
+			rules = BRules.pool;
 			ballRadius = 1.476378f;
 
 			float w = 70.0f;
@@ -889,7 +885,7 @@ namespace BallGame
 		//---------------------------------------------------------------------------------------------------------------
 		Color makeColor(int r, int g, int b)
 		{
-			return new Color((float)r / 255f, (float)g / 255f, (float)b / 255f);
+			return new Color(r / 255f, g / 255f, b / 255f);
 		}
 
 		//---------------------------------------------------------------------------------------------------------------
@@ -959,7 +955,7 @@ namespace BallGame
 			for (int i = 0; i < n; i++)
 			{
 				// Dividing by n-1 makes the last point land exactly on the end of the arc.
-				float ratio = (float)i / (float)(n-1);
+				float ratio = (float)i / (n-1);
 				float angle = ratio * arc.angle;
 
 				float c = Mathf.Cos(angle);
@@ -1028,13 +1024,13 @@ namespace BallGame
 					float angle = Mathf.PI - Mathf.Acos(dot);
 					
 					Vector2 holePos = crossPt - preDir * con.pocketHoleRadius;
-					Vector3 v0 = (Vector3)(holePos);
+					Vector3 v0 = holePos;
 
 					Vector3 normal = new Vector3(0, 0, 1);
 					int nStep = 6;
 					for (int i2 = 0; i2 < nStep; i2++)
 					{
-						float ratio = (float)i2 / (float)(nStep - 1);
+						float ratio = (float)i2 / (nStep - 1);
 						float angle2 = angle * ratio;
 						pt.Add(XMaths.rotateAboutAxis(v0, normal, crossPt, -angle2));
 					}
@@ -1237,9 +1233,9 @@ namespace BallGame
 					j.mirrorPt = mPt;
 					j.mirrorN = mN;
 
-					j.centerArc[1] = (Vector2)XMaths.mirror(j.centerArc[0], mPt, mN);
-					j.pocketStart[1] = (Vector2)XMaths.mirror(j.pocketStart[0], mPt, mN);
-					j.cushionEnd[1] = (Vector2)XMaths.mirror(j.cushionEnd[0], mPt, mN);
+					j.centerArc[1] = XMaths.mirror(j.centerArc[0], mPt, mN);
+					j.pocketStart[1] = XMaths.mirror(j.pocketStart[0], mPt, mN);
+					j.cushionEnd[1] = XMaths.mirror(j.cushionEnd[0], mPt, mN);
 				}
 			}
 
@@ -1301,9 +1297,9 @@ namespace BallGame
 				BCushionArc c2 = new BCushionArc();
 				cushionArcList.Add(c2);
 				c2.angle = -c.angle;
-				c2.center = (Vector2)XMaths.mirror(c.center, j0.mirrorPt, j0.mirrorN);
+				c2.center = XMaths.mirror(c.center, j0.mirrorPt, j0.mirrorN);
 				c2.radius = c.radius;
-				c2.startDir = (Vector2)XMaths.mirror_d(c.startDir, j0.mirrorN);
+				c2.startDir = XMaths.mirror_d(c.startDir, j0.mirrorN);
 			}
 
 			// Indices are assigned after all cushions exist, so each equals the item's list
@@ -1335,7 +1331,7 @@ namespace BallGame
 				if (cPre.isPocket)
 				{
 					Vector2 slot0 = cPre.pocketStart[1] - cPre.pocketDir * 0.2f;
-					segment.vertices.Add((Vector3)slot0);
+					segment.vertices.Add(slot0);
 
 					Vector2 v0 = cPre.pocketStart[1];
 					Vector2 v1 = cPre.cushionEnd[1];
@@ -1345,12 +1341,12 @@ namespace BallGame
 				{
 					// A point out along the corner's bisector closes the segment outline behind a
 					// plain corner.
-					segment.vertices.Add((Vector3)(cPre.cushionEnd[1] - cPre.pocketDir * 1.0f));
+					segment.vertices.Add(cPre.cushionEnd[1] - cPre.pocketDir * 1.0f);
 				}
 
 
-				segment.vertices.Add((Vector3)(cPre.cushionEnd[1]));
-				segment.vertices.Add((Vector3)(c.cushionEnd[0]));
+				segment.vertices.Add(cPre.cushionEnd[1]);
+				segment.vertices.Add(c.cushionEnd[0]);
 				if (c.isPocket)
 				{
 					Vector2 v0 = c.cushionEnd[0];
@@ -1358,11 +1354,11 @@ namespace BallGame
 					addArc(segment.vertices, v0, v1, c.centerArc[0], arcCount);
 
 					Vector2 slot1 = c.pocketStart[0] - c.pocketDir * 0.2f;
-					segment.vertices.Add((Vector3)slot1);
+					segment.vertices.Add(slot1);
 				}
 				else
 				{
-					segment.vertices.Add((Vector3)(c.cushionEnd[1] - c.pocketDir * 0.2f));
+					segment.vertices.Add(c.cushionEnd[1] - c.pocketDir * 0.2f);
 				}
 
 				Vector2 offsetPt = preCorner - outNorm * con.pocketCushionWidth;
@@ -1380,7 +1376,7 @@ namespace BallGame
 			{
 				// Dividing by nArc rather than nArc-1 leaves out v1; the caller adds that point
 				// separately.
-				float ratio = (float)j / (float)(nArc);
+				float ratio = (float)j / nArc;
 				Vector2 v = Vector2.Lerp(v0, v1, ratio);
 				Vector2 d = v - center;
 
@@ -1389,7 +1385,7 @@ namespace BallGame
 				// the arc; a chord through the centre would divide by zero.
 				v = center + radius / m * d;
 
-				output.Add((Vector3)v);
+				output.Add(v);
 			}
 		}
 
@@ -1402,8 +1398,8 @@ namespace BallGame
 			int nPt = pt.Count;
 			for (int i = 0; i < nPt; i++)
 			{
-				Vector2 pt0 = (Vector2)pt[i];
-				Vector2 pt1 = (Vector2)pt[(i + 1) % nPt];
+				Vector2 pt0 = pt[i];
+				Vector2 pt1 = pt[(i + 1) % nPt];
 
 				float d0 = Vector2.Dot(pt0 - linePt, lineNormal);
 				float d1 = Vector2.Dot(pt1 - linePt, lineNormal);
@@ -1416,12 +1412,12 @@ namespace BallGame
 				// the edge passes through the line.
 				if (d0 >= 0)
 				{
-					r.Add((Vector3)pt0);
+					r.Add(pt0);
 					// an inside end point is kept as the next edge's start point
 					if (d1 < 0)
 					{
 						float ratio = (-d0) / denom;
-						r.Add((Vector3)Vector2.Lerp(pt0, pt1, ratio));
+						r.Add(Vector2.Lerp(pt0, pt1, ratio));
 					}
 				}
 				else
@@ -1429,7 +1425,7 @@ namespace BallGame
 					if (d1 >= 0)
 					{
 						float ratio = (-d0) / denom;
-						r.Add((Vector3)Vector2.Lerp(pt0, pt1, ratio));
+						r.Add(Vector2.Lerp(pt0, pt1, ratio));
 					}
 				}
 			}

@@ -36,9 +36,8 @@ namespace BallGame
 					float c = Vector2.Dot(E, E) - r * r;
 
 					float[] t0t1 = XMaths.solveQuadratic(a,b,c);
-					foreach (float fa in t0t1)
+					foreach (float impact_dist in t0t1)
 					{
-						float impact_dist = (float)fa;
 						// The 1e-3 floor skips the corner just bounced off, whose contact lies at
 						// distance zero from the new start point.
 						if (impact_dist >= 1e-3f && impact_dist < earliestImpact_dist)
@@ -57,9 +56,8 @@ namespace BallGame
 					float c = Vector2.Dot(E, E) - radius * radius;
 
 					float[] t0t1 = XMaths.solveQuadratic(a,b,c);
-					foreach (float fa in t0t1)
+					foreach (float impact_dist in t0t1)
 					{
-						float impact_dist = (float)fa;
 						// Only the pocket centre's radius is used, not grown by the ball radius,
 						// so the ball's centre must reach the pocket circle.
 						if (impact_dist >= 0f && impact_dist < earliestImpact_dist)
@@ -254,9 +252,8 @@ namespace BallGame
 				if (t0t1 != null)
 				{
 					float earliestImpact = float.MaxValue;
-					foreach (float fa in t0t1)
+					foreach (float i in t0t1)
 					{
-						float i = (float)fa;
 						if (i < earliestImpact && i > 0)
 							earliestImpact = i;
 					}

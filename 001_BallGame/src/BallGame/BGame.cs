@@ -392,7 +392,7 @@ internal BSim pathSim;
 		trans = new DalviLin.XTransform();
 		trans.z.Set(rayVector.x, rayVector.y, 0.0f);
 		trans.y.Set(0.0f, 0.0f, 1.0f);
-		Vector3 position = (Vector3)sim.getCuePos();
+		Vector3 position = sim.getCuePos();
 		position.z = getBallRadius();
 		float angle = getTilt(position, trans.z);
 		Vector3 axis = trans.getX();
@@ -400,7 +400,7 @@ internal BSim pathSim;
 		// pulled back one radius from the ball centre, so its tip rests at the ball surface.
 		trans.y = DalviLin.XMaths.rotateAboutAxis(trans.y, axis, -angle);
 		trans.z = DalviLin.XMaths.rotateAboutAxis(trans.z, axis, -angle);
-		trans.p = (Vector3)sim.getCuePos();
+		trans.p = sim.getCuePos();
 		trans.p.z += getBallRadius();
 		trans.p -= trans.z*getBallRadius();
 
@@ -514,8 +514,8 @@ internal BSim pathSim;
     }
 
     /// <summary>
-    /// Power scales the launch speed linearly. Spin is kept only for shotType 1, and any other
-    /// value gives a shot with no spin.
+    /// Power scales the launch speed linearly. Spin is kept only for a masse shot, and any other
+    /// shot type gives a shot with no spin.
     /// </summary>
     void setCueBallInput() {
         cueInput.vel =
@@ -523,7 +523,7 @@ internal BSim pathSim;
             input.power * con.cueBallLaunchSpeed;
 
 		switch(input.shotType) {
-		case 1:
+		case BShotType.masse:
             cueInput.spinStrength = input.spinStrength * con.maxSpin;
             cueInput.spinAngle = input.spinAngle;
 
@@ -669,8 +669,7 @@ internal BSim pathSim;
 			case 1: // table
 				{
 
-					DalviLin.XRange3 range = new DalviLin.XRange3();
-					range = getTableRange();
+					DalviLin.XRange3 range = getTableRange();
 					range.scaleAboutMiddle(1.1f);
 
 					Vector3 middle = range.getMiddle();
@@ -1023,7 +1022,7 @@ internal BSim pathSim;
 			const float common = 0.1f;
 			for(int i = 1; i < _steps; i++) {
 				float t = (float)i/(_steps-1);
-				pts.Add((Vector2)pts[0]+v*common*t);
+				pts.Add(pts[0]+v*common*t);
 			}
 			return pts;
 		}

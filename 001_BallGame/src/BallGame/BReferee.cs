@@ -30,7 +30,7 @@ namespace BallGame
         {
             BEffectPocket p = new BEffectPocket();
             p.type = _type;
-            p.transform.p = (Vector3)_pocket.pos;
+            p.transform.p = _pocket.pos;
             p.transform.p.z = 0.1f;
             controller.addParticleEvent(p);
         }

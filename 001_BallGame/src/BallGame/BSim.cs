@@ -444,9 +444,8 @@ public class BSim
 						float	bb = 2f * Vector2.Dot( rel, dir );
 						float	cc = Vector2.Dot( rel, rel ) - radius;
 						var s = DalviLin.XMaths.solveQuadratic( squareDistance, bb, cc );
-						foreach( var ss in s )
+						foreach( var at in s )
 						{
-							var	at = (float)ss;
 							if( at > 0f && at < fraction )
 							{
 								// intersects, but does not mean there is a collision, we need to check the point of intersection against the arc
@@ -504,9 +503,8 @@ public class BSim
 						float	B = 2f * Vector2.Dot(rel,dirPocket);
 						float	C = Vector2.Dot(rel,rel) - radius;
 						var s = DalviLin.XMaths.solveQuadratic( sqPoc, B, C );
-						foreach( var ss in s )
+						foreach( var at in s )
 						{
-							var	at = (float)ss;
 							if( at > 0f && at < fraction )
 							{
 								// intersects, but does not mean there is a collision, we need to check the point of intersection against the pocket
@@ -646,11 +644,9 @@ public class BSim
 											float	bb = 2f * Vector2.Dot( relV, relEnd );
 											float	cc = Vector2.Dot( relV, relV ) - radius;
 											float[]	s = DalviLin.XMaths.solveQuadratic( rSpeed, bb, cc );
-											foreach( var ss in s )
+											foreach( var testDist in s )
 											{
 												// s is "fraction" of our movement vector that touches the ball
-
-												float testDist = (float)ss;
 												// Roots up to and including the current fraction
 												// count here, unlike the strict bounds used for
 												// cushions and pockets.
@@ -667,7 +663,7 @@ public class BSim
 													Vector2	u0, u1;
 													if( ball_ball_collision( out u0, out u1, ball.vel, ball2.vel, contactPos, ball2Pos ) )
 													{
-														fraction = (float)ss;
+														fraction = testDist;
 														ev.type = BEvent.Type.ball;
 														ev.ball0 = ball;
 														ev.ball1 = ball2;
@@ -893,9 +889,8 @@ public class BSim
 		// stops short of the distance.
 		float[]	roots = DalviLin.XMaths.solveQuadratic(0.5f*con.getBallDrag(),-startSpeed,distance);
 		float	time = float.MaxValue;
-		foreach( var f in roots )
+		foreach( var test in roots )
 		{
-			float	test = (float)f;
 			if( test>0f & test<time )
 			{
 				time = test;
@@ -1231,9 +1226,8 @@ public class BSim
 		float[]	s = DalviLin.XMaths.solveQuadratic( Vector2.Dot( rayDir, rayDir ), 2 * Vector2.Dot( relStart, rayDir ), Vector2.Dot( relStart, relStart ) - cr*cr );
 
 		distance = float.MaxValue;
-		foreach( var ss in s )
+		foreach( var at in s )
 		{
-			var	at = (float)ss;
 			if( at >= 0f && at<distance )
 			{
 				distance = at;

@@ -139,16 +139,16 @@ namespace BallGame
 
             BPlan plan;
             int rules = this.controller.game.getDescGame().rules;
-            // Rule codes: 1 pool, 0 snooker, 2 nine-ball. Any other value uses the base plan.
+            // Any other rules value uses the base plan.
             switch (rules)
             {
-                case 1:
+                case BRules.pool:
                     plan = new BPlanPool(this.controller.game.sim, controller.dice);
                     break;
-                case 0:
+                case BRules.snooker:
                     plan = new BPlanSnooker(this.controller.game.sim, controller.dice);
                     break;
-                case 2:
+                case BRules.nineBall:
                     plan = new BPlanNineBall(this.controller.game.sim, this.controller.dice);
                     break;
                 default:
