@@ -124,8 +124,8 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 	}
 
 	void setScrollY( float y) {
-		float width = (float)myCamera.pixelWidth;
-		float height = (float)myCamera.pixelHeight;
+		float width = myCamera.pixelWidth;
+		float height = myCamera.pixelHeight;
 		float h = height/width*rContent.getLineWidth();
 		float max = 0f;
 		// min is the lowest docY that still fills the window; h is the visible height in document
@@ -280,14 +280,14 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 					}
 
 					// convert pixels to worldsSpace
-					float pixelsHigh = (float)myCamera.pixelHeight;
-					float xxx = myCamera.orthographicSize*2f;
+					float pixelsHigh = myCamera.pixelHeight;
+					float worldHigh = myCamera.orthographicSize*2f;
 					// Converts the pixel drag into document units using the ortho view height:
 					// world height is twice orthographicSize.
-					Vector2 ddw = xxx/pixelsHigh*drag;
+					Vector2 worldDrag = worldHigh/pixelsHigh*drag;
 
 					// scroll
-					docY -= ddw.y;
+					docY -= worldDrag.y;
 
                     // Shift the history one slot towards the end (index 0 is newest); with a
                     // length of two only the previous sample survives, so the flick speed comes
@@ -335,8 +335,8 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 
 
 		// limit scroll
-		float width = (float)myCamera.pixelWidth;
-		float height = (float)myCamera.pixelHeight;
+		float width = myCamera.pixelWidth;
+		float height = myCamera.pixelHeight;
 		// Limits use the shown page, which may be the index, whereas update uses the content page.
 		float h = height/width*currentPage.getLineWidth();
 		float max = 0f;
@@ -354,8 +354,8 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 		base.update();
 		setCameraArea( displayArea);
 		// setup windows
-		float width = (float)myCamera.pixelWidth;
-		float height = (float)myCamera.pixelHeight;
+		float width = myCamera.pixelWidth;
+		float height = myCamera.pixelHeight;
 		float h = height/width*rContent.getLineWidth();
 		float max = 0f;
 		float min = -rContent.getDocHeight() + h;
@@ -379,13 +379,13 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 		// set doc render camera
 		myCamera.orthographic = true;
 		// Half the visible height, so the view spans exactly the document line width horizontally.
-		myCamera.orthographicSize = rContent.getLineWidth()*((float)height/(float)width)*0.5f;
+		myCamera.orthographicSize = rContent.getLineWidth()*(height/width)*0.5f;
 		
 		DalviLin.XTransform X = new DalviLin.XTransform();
 		// The camera centres on the page horizontally and its top edge sits at docY, so docY 0
 		// shows the top of the document.
 		X.p.Set( rContent.getLineWidth()*0.5f,
-						-rContent.getLineWidth()*((float)height/(float)width)*0.5f + docY,
+						-rContent.getLineWidth()*(height/width)*0.5f + docY,
 						-10f);
 		X.copyTo(myCamera.transform);
 
@@ -470,7 +470,7 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 
 	RDoc getRenderDoc( XmlDoc from) {
 		// render
-		GameObject g = GameObject.Instantiate(rDocPrefab.gameObject) as GameObject;
+		GameObject g = GameObject.Instantiate(rDocPrefab.gameObject);
 		g.transform.SetParent(transform);
 		g.SetActive(false);
 		RDoc r =  g.GetComponent<RDoc>();
@@ -534,7 +534,7 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 
 			XmlDoc.Border rr = new XmlDoc.Border();
 			// Each depth level indents one unit.
-			rr.left = 1f*(float)depth;
+			rr.left = 1f*depth;
 			rr.bottom = 0.25f;
 			b.border = rr;
 			b.items.Add(ts);
@@ -607,14 +607,14 @@ public class ModeDoc : Mode, UiStuff.UiTouchBoss.IEvent {
 		if ( rContent != null) {
 			Destroy(rContent.gameObject);
 			// Rebuilt pages are not parented to this object, unlike those made by getRenderDoc.
-			GameObject g = GameObject.Instantiate(rDocPrefab.gameObject) as GameObject;
+			GameObject g = GameObject.Instantiate(rDocPrefab.gameObject);
 			rContent =  g.GetComponent<RDoc>();
 			rContent.setFontSize(fontSize);
 			rContent.setSource(content);
 		}
 		if ( rIndex != null) {
 			Destroy(rIndex.gameObject);
-			GameObject g = GameObject.Instantiate(rDocPrefab.gameObject) as GameObject;
+			GameObject g = GameObject.Instantiate(rDocPrefab.gameObject);
 			rIndex =  g.GetComponent<RDoc>();
 			rIndex.setFontSize(fontSize);
 			rIndex.setSource(index);

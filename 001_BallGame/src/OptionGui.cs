@@ -411,7 +411,7 @@ public class OptionGui : MonoBehaviour, UiList.OnLineClick{
 				// about 5 steps, and two seconds about 20 before clamping.
 				moveSpeed += dt * moveDirection * acc;
 				fValue += moveSpeed * dt;
-				fValue = Mathf.Clamp(fValue, (float)dInt.min, (float)dInt.max);
+				fValue = Mathf.Clamp(fValue, dInt.min, dInt.max);
 			}
 		}
 		float moveSpeed;

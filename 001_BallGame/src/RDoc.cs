@@ -376,16 +376,16 @@ public class RDoc : MonoBehaviour {
 
         var texture = Resources.Load(item.name) as Texture;
 
-        var item2 = Instantiate(iconTemplate);
-        item2.SetActive(true);
-        item2.name = "icon";
-        item2.transform.SetParent(this.transform);
-        var meshRenderer = item2.GetComponent<MeshRenderer>();
+        var icon = Instantiate(iconTemplate);
+        icon.SetActive(true);
+        icon.name = "icon";
+        icon.transform.SetParent(this.transform);
+        var meshRenderer = icon.GetComponent<MeshRenderer>();
         meshRenderer.material.mainTexture = texture;
 
-        currentLineItems.Add(item2.transform);
+        currentLineItems.Add(icon.transform);
 
-        var obj = item2.transform;
+        var obj = icon.transform;
 
         var iconSize = iconWidth * 0.5f;
 

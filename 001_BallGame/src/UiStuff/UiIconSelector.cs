@@ -92,7 +92,7 @@ public class UiIconSelector : MonoBehaviour, UiList.OnLineClick{
 			e.item = _item;
 			entryDic[_item] = e;
 			entries.Add(e);
-			var go = Instantiate(itemTemplate) as GameObject;
+			var go = Instantiate(itemTemplate);
 			go.SetActive(true);
 			var image = go.GetComponent<Image>();
 			image.sprite = _item.sprite;

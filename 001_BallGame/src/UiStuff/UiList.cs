@@ -599,8 +599,8 @@ namespace UiStuff {
 		public class Item {
 			public GameObject thing;
 
-			public Item(GameObject _a) {
-				thing = _a;
+			public Item(GameObject _thing) {
+				thing = _thing;
 			}
 
 			public Item() {

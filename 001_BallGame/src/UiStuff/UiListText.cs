@@ -79,7 +79,7 @@ namespace UiStuff {
 			List<Item> items = new List<Item>();
 			foreach(TextItem t in _textItems) {
 				Item item = new Item();
-				GameObject res = Instantiate(textPrefab.gameObject) as GameObject;
+				GameObject res = Instantiate(textPrefab.gameObject);
 				res.name = "# " + t.name;
 				res.SetActive(true);
 				item.thing = res;

@@ -100,7 +100,7 @@ namespace UiStuff {
 
 								if(item.children != null) {
 									// no child, so we are creating one
-									childMenu = Instantiate(gameObject) as GameObject;
+									childMenu = Instantiate(gameObject);
 									childMenu.transform.SetParent(transform);
 
 									UiMenu m = childMenu.GetComponent<UiMenu>();
@@ -133,9 +133,8 @@ namespace UiStuff {
 			float menuHeight = itemHeight * items.Count;
 			menuHeight += (itemHeight*0.5f);	// for the bottom and top margin
 
-			float menuWi = menuWidth;
-			Vector2 tl = new Vector2(relPos.x-menuWi, relPos.y);
-			Vector2 br = new Vector2(tl.x+menuWi, menuHeight+relPos.y);
+			Vector2 tl = new Vector2(relPos.x-menuWidth, relPos.y);
+			Vector2 br = new Vector2(tl.x+menuWidth, menuHeight+relPos.y);
 
 			// a kluge to position *within*
 			Util.setGuiAreaTL(GetComponent<RectTransform>(), tl, br, false);
@@ -143,7 +142,7 @@ namespace UiStuff {
 
 			tl.x = 0;	// we are drawing these things relative to ourselves
 			tl.y = 0;
-			br.x = menuWi;
+			br.x = menuWidth;
 			br.y = itemHeight;
 			for(int i = 0; i<items.Count; i++) {
 				RectTransform t = items[i].GetComponent<RectTransform>();
@@ -207,7 +206,7 @@ namespace UiStuff {
 			
 			foreach(Item mi in menuItems) {
 				string txt = mi.text;
-				GameObject res = Instantiate(textTemplate.gameObject) as GameObject;
+				GameObject res = Instantiate(textTemplate.gameObject);
 
 				res.SetActive(true);
 				items.Add(res);
