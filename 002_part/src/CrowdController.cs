@@ -159,7 +159,7 @@ public class CrowdController : MonoBehaviour {
                     continue;
 
                 // A single person sits in the middle of the row.
-                float fraction = count > 1 ? (float)i / (float)(count-1) : 0.5f;
+                float fraction = count > 1 ? (float)i / (count-1) : 0.5f;
                 var go = GameObject.Instantiate(personPrefab);
                 go.layer = LayerMask.NameToLayer("stadium");
                 go.transform.parent = gameObject.transform;
@@ -171,8 +171,8 @@ public class CrowdController : MonoBehaviour {
                 int peopleIndexX = dice.range(0,peopleAcross-1);
                 int peopleIndexY = dice.range(0,peopleDown-1);
                 Vector2 mainTexOffset;
-                mainTexOffset.x = (float)peopleIndexX / (float)peopleAcross;
-                mainTexOffset.y = (float)peopleIndexY / (float)peopleDown;
+                mainTexOffset.x = (float)peopleIndexX / peopleAcross;
+                mainTexOffset.y = (float)peopleIndexY / peopleDown;
                 mr.material.SetTextureOffset("_MainTex", mainTexOffset );
 
                 go.name = "Person_"+index++;

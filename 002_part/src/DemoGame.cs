@@ -16,7 +16,7 @@ public class DemoGame : MonoBehaviour {
     void Awake() {
         // Works on its own copy of the render prefab so the demo does not share camera or objects
         // with the main game.
-        GameObject go = Object.Instantiate( renderGame.gameObject ) as GameObject;
+        GameObject go = Object.Instantiate( renderGame.gameObject );
         go.name = "DemoGfx";
         go.transform.SetParent( gameObject.transform );
         renderGame = go.GetComponent<RenderGame>();

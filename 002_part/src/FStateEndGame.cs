@@ -35,10 +35,10 @@ public class FStateEndGame : FState {
 
         // make right player to match left player
         if( rightPlayer == null ) {
-            rightPlayer = Object.Instantiate(leftPlayer) as GameObject;
+            rightPlayer = Object.Instantiate(leftPlayer);
             rightPlayer.transform.SetParent(leftPlayer.transform.parent);
 
-            rightName = Object.Instantiate(leftName) as GameObject;
+            rightName = Object.Instantiate(leftName);
             rightName.transform.SetParent(leftName.transform.parent);
         }
 

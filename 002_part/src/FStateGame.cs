@@ -435,7 +435,7 @@ public class FStateGame : FState
         guiGame.shotInfoDisplay.setPower(input.power);
         guiGame.shotInfoDisplay.setSpin(input.spinStrength, input.spinAngle);
         guiGame.shotInfoDisplay.setType(input.shotType);
-        guiGame.shotInfoDisplay.spinDirection.setGrayedOut(input.shotType != (int)BShotType.masse);
+        guiGame.shotInfoDisplay.spinDirection.setGrayedOut(input.shotType != BShotType.masse);
     }
 
     void updatePopups()
@@ -570,7 +570,7 @@ public class FStateGame : FState
         {
             hiliteBall = controller.getNearestBall(ray.origin, ray.direction);
         }
-        float zoom = (float)controller.getCurrentZoom();
+        float zoom = controller.getCurrentZoom();
 
         // continuos zoom change
         if (Input.GetKey(KeyCode.F) || guiZoomIn)
@@ -714,7 +714,7 @@ public class FStateGame : FState
         {
             input.spinAngle = 0.0f;
             input.spinStrength = 0.0f;
-            input.shotType = (int)BShotType.straight;
+            input.shotType = BShotType.straight;
             input.power = guiGame.basicPowerSlider.value;
         }
         // Power is squared, so a slider at 0.5 gives 0.25, for finer control at low power.
@@ -730,7 +730,7 @@ public class FStateGame : FState
         input.zoom = zoom;
 
         input.targetLineOn = guiGame.lineButton.isOn();
-        input.renderType = guiGame.billboardButton.isOn() ? (int)BRenderType.billboard : (int)BRenderType.mesh;
+        input.renderType = guiGame.billboardButton.isOn() ? BRenderType.billboard : BRenderType.mesh;
         input.changeCamera = guiInput.changeCamera;
         // Requestor buttons are passed to the controller only while one of its popups is shown, so
         // the exit requestor's buttons never reach it.

@@ -89,15 +89,15 @@ public class FStateInformation : FState
     }
 
     /// <summary>
-    /// Rule ids 0, 1 and 2 map to snooker, pool and nine-ball. Unknown ids show "?".
+    /// Unknown rule ids show "?".
     /// </summary>
     string getGameName(int rules)
     {
         switch (rules)
         {
-            case 2: return Words.get("NINE_BALL");
-            case 1: return Words.get("POOL");
-            case 0: return Words.get("SNOOKER");
+            case BRules.nineBall: return Words.get("NINE_BALL");
+            case BRules.pool: return Words.get("POOL");
+            case BRules.snooker: return Words.get("SNOOKER");
             default: return "?";
         }
     }

@@ -181,7 +181,7 @@ public class FStateOptions : FState{
 	/// </summary>
 	OptionList makeOption(){
 		GameObject template = Main.guiFront.optionTemplate.gameObject;
-		GameObject go = (GameObject)GameObject.Instantiate(template);
+		GameObject go = GameObject.Instantiate(template);
 		go.transform.SetParent(template.transform.parent);
 		go.SetActive(false);
 		OptionList ol = go.GetComponent<OptionList>();

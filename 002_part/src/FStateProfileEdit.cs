@@ -37,8 +37,8 @@ public class FStateProfileEdit : FState {
 		List<UiStuff.UiListText.TextItem> items = new List<UiStuff.UiListText.TextItem>();
 		items.Add(new UiStuff.UiListText.TextItem(Words.get("PLAYED_GAMES").Replace("#1", ""+pp.gamesPlayed), Color.white));
 		items.Add(getEntry("METRIC_WON", pp.gamesWon, pp.gamesPlayed));
-		// One block per game type, indexed 0 to 2, so tourRecord must hold at least three records.
-		for(int i = 0; i < 3; i++){
+		// One block per rule set, so tourRecord must hold a record for each.
+		for(int i = 0; i < BallGame.BRules.count; i++){
 			PlayerProfile.TournamentRecord tr = pp.tourRecord[i];
 			items.Add(new UiStuff.UiListText.TextItem("", Color.white));
 			items.Add(new UiStuff.UiListText.TextItem(Words.get(BallGame.BDescGame.getName(i))+" "+Words.get("TOURNAMENTS"), Color.white));

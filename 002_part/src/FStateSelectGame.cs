@@ -21,7 +21,7 @@ public class FStateSelectGame : FState {
 	/// Rule ids 0, 1 and 2 map to snooker, pool and nine-ball in getListName and in the brief text
 	/// paths.
 	/// </summary>
-	private int[] ruleList = {0, 1, 2};
+	private int[] ruleList = {BallGame.BRules.snooker, BallGame.BRules.pool, BallGame.BRules.nineBall};
 
 	int iTableImages;
 	List<BallGame.BDescGame> gameList;
@@ -48,9 +48,9 @@ public class FStateSelectGame : FState {
 		string keyName;
 		switch(ruleList[i]){
 		default: keyName = "UNKNOWN"; break;
-		case 0: keyName = "SNOOKER"; break;
-		case 1: keyName = "POOL"; break;
-		case 2: keyName = "NINE_BALL"; break;
+		case BallGame.BRules.snooker: keyName = "SNOOKER"; break;
+		case BallGame.BRules.pool: keyName = "POOL"; break;
+		case BallGame.BRules.nineBall: keyName = "NINE_BALL"; break;
 		}
 		return Words.get(keyName);
 	}
@@ -104,14 +104,14 @@ public class FStateSelectGame : FState {
 			// single-line display.
 			string name = "language/english/gamesBrief/";
 			switch(ruleList[i]){
-			case 0:
+			case BallGame.BRules.snooker:
 			default:
 				name += "snooker";
 				break;
-			case 1:
+			case BallGame.BRules.pool:
 				name += "pool";
 				break;
-			case 2:
+			case BallGame.BRules.nineBall:
 				name += "nineBall";
 				break;
 			}

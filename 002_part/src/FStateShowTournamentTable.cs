@@ -255,7 +255,7 @@ public class FStateShowTournamentTable : FState, UiTouchBoss.IEvent {
 	/// zoom and panning.
 	/// </summary>
 	private GameObject AddEntry(int id, Vector2 playerPos) {
-		GameObject obj = (GameObject)Instantiate(nameEntry.gameObject);
+		GameObject obj = Instantiate(nameEntry.gameObject);
 		obj.SetActive(true);
 		names.Add(obj);
 		RenderNameEntry cp = obj.GetComponent<RenderNameEntry>();
@@ -310,13 +310,13 @@ public class FStateShowTournamentTable : FState, UiTouchBoss.IEvent {
 		string tmp = string.Empty;
 
 		switch(tn.rules) {
-		case 2:
+		case BallGame.BRules.nineBall:
 		tmp += Words.get("NINE_BALL");
 		break;
-		case 1:
+		case BallGame.BRules.pool:
 		tmp += Words.get("POOL");
 		break;
-		case 0:
+		case BallGame.BRules.snooker:
 		tmp += Words.get("SNOOKER");
 		break;
 		default:
@@ -484,7 +484,7 @@ public class FStateShowTournamentTable : FState, UiTouchBoss.IEvent {
 		Tournament tn = Main.playerProfile.tournament;
 
 		for(int ir = 0; ir < tn.rounds.Count; ++ir) {
-			GameObject obj = (GameObject)Instantiate(columnHeader.gameObject);
+			GameObject obj = Instantiate(columnHeader.gameObject);
 			columnHeaders.Add(obj);
 			obj.SetActive(true);
 			obj.transform.SetParent(columnParent.transform);

@@ -73,11 +73,11 @@ public class FStateWin : FState {
 
 	private string getGameName(int rules) {
 		switch(rules) {
-		case 2:
+		case BallGame.BRules.nineBall:
 		return Words.get("NINE_BALL");
-		case 1:
+		case BallGame.BRules.pool:
 		return Words.get("POOL");
-		case 0:
+		case BallGame.BRules.snooker:
 		return Words.get("SNOOKER");
 		default:
 		return "?";

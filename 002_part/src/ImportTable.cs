@@ -127,13 +127,13 @@ public class ImportTable : MonoBehaviour
 				 t.localToWorld(vertices[triangleIndices[iTriangle*3+2]])};
 			// A triangle is kept only if some corner has z above zero, so only triangles that
 			// cross the z=0 plane contribute edges.
-			bool isBelow = false;
+			bool anyAbove = false;
 			for(int ipp=0; ipp<3; ipp++)
 			{
 				if( p[ipp].z>0)
-					isBelow = true;
+					anyAbove = true;
 			}
-			if( !isBelow)
+			if( !anyAbove)
 				continue;
 			for(int ip=0; ip<3; ip++)
 			{

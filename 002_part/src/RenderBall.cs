@@ -49,7 +49,7 @@ public class RenderBall : MonoBehaviour {
 
   void updateSkids() {
     // Skid trails are drawn only in debug modes, and only for the cue ball while it spins.
-    if (Main.options.getDebugLevel() == 0 || renderBall == null || renderBall.desc.type != BallGame.BBallType.cue) {
+    if (Main.options.getDebugLevel() == Options.debugNone || renderBall == null || renderBall.desc.type != BallGame.BBallType.cue) {
       currentSkid = null;
     } else {
       bool slipping = renderBall.spinning;

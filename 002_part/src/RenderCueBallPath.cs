@@ -39,7 +39,7 @@ public class RenderCueBallPath : MonoBehaviour {
     for (int iSeg = 0; iSeg < pathAccuracy; iSeg++) {
       meshVertices[vCount] = new Vector3(iSeg, 0, 1);
       meshVertices[vCount + 1] = new Vector3(iSeg, 0, -1);
-      float t = (float) iSeg / (float) (pathAccuracy -1);
+      float t = (float) iSeg / (pathAccuracy -1);
       meshUv[vCount] = new Vector2(t, 0);
       meshUv[vCount + 1] = new Vector2(t, 1);
       vCount += 2;
@@ -76,7 +76,7 @@ public class RenderCueBallPath : MonoBehaviour {
     MeshFilter filter = GetComponent<MeshFilter>();
     Mesh mesh = filter.sharedMesh;
     float halfWidth = pathWidth * 0.5f;
-    float tileMo = 0;
+    float distanceTravelled = 0;
     for (int iSeg = 0; iSeg < pathAccuracy; iSeg++) {
       Vector2 center0 = path[iSeg];
       Vector2 dir;
@@ -102,9 +102,9 @@ public class RenderCueBallPath : MonoBehaviour {
 
       // V grows with distance travelled, so the texture tiles evenly however unevenly the points
       // are spaced.
-      meshUv[iSeg * 2] = new Vector2(0, tileMo * tileScale);
-      meshUv[iSeg * 2 + 1] = new Vector2(1, tileMo * tileScale);
-      tileMo += dirMag;
+      meshUv[iSeg * 2] = new Vector2(0, distanceTravelled * tileScale);
+      meshUv[iSeg * 2 + 1] = new Vector2(1, distanceTravelled * tileScale);
+      distanceTravelled += dirMag;
     }
     mesh.vertices = meshVertices;
     mesh.uv = meshUv;

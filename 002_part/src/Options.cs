@@ -87,12 +87,12 @@ public class Options {
     showBillboards = Mathf.Clamp(showBillboards, 0, 1);
     // Opponents are numbered from 1, up to the number of cpuPlayers.
     lastSelectedOpponent = Mathf.Clamp(lastSelectedOpponent, 1, Main.instance.cpuPlayers.Length);
-    lastGameRules = Mathf.Clamp(lastGameRules, 0, 2);
+    lastGameRules = Mathf.Clamp(lastGameRules, 0, BallGame.BRules.count - 1);
     // Release builds force normal speed, no debugging and the default simulator regardless of the
     // saved file.
     if (Main.releaseVersion) {
       timeScale = 3;
-      debugLevel = 0;
+      debugLevel = debugNone;
       simType = 0;
       moveBalls = 0;
     }
@@ -180,14 +180,14 @@ public class PlayerProfile {
   public Tournament tournament;
   public bool tournamentInProgress;
   /// <summary>
-  /// One entry per slot of three, matching tourRecord.
+  /// One entry per rule set, matching tourRecord.
   /// </summary>
-  public int[] levels = new int[3];
+  public int[] levels = new int[BallGame.BRules.count];
 
   internal int skillLevel;
   internal bool ai;
 
-  public TournamentRecord[] tourRecord = new TournamentRecord[3];
+  public TournamentRecord[] tourRecord = new TournamentRecord[BallGame.BRules.count];
 
   /// <summary>
   /// Not stored in the XML; load() sets it from the path that was read.
@@ -196,7 +196,7 @@ public class PlayerProfile {
   public string fileName;
 
   public PlayerProfile() {
-    for (int i = 0; i < 3; i++) {
+    for (int i = 0; i < BallGame.BRules.count; i++) {
       tourRecord[i] = new TournamentRecord();
     }
   }
@@ -236,14 +236,14 @@ public class PlayerProfile {
   }
 
   /// <summary>
-  /// Restores exactly three non-null tournament records after a file with fewer or null entries is
-  /// loaded.
+  /// Restores one non-null tournament record per rule set after a file with fewer or null entries
+  /// is loaded.
   /// </summary>
   private void fix() {
-    if (tourRecord.Length != 3) {
-      tourRecord = new TournamentRecord[3];
+    if (tourRecord.Length != BallGame.BRules.count) {
+      tourRecord = new TournamentRecord[BallGame.BRules.count];
     }
-    for (int i = 0; i < 3; i++) {
+    for (int i = 0; i < BallGame.BRules.count; i++) {
       if (tourRecord[i] == null) {
         tourRecord[i] = new TournamentRecord();
       }
