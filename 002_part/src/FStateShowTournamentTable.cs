@@ -307,44 +307,44 @@ public class FStateShowTournamentTable : FState, UiTouchBoss.IEvent {
 
 		int nPlayersInRound = tn.rounds[tn.iRound].players.Length;
 
-		string tmp = string.Empty;
+		string titleText = string.Empty;
 
 		switch(tn.rules) {
 		case BallGame.BRules.nineBall:
-		tmp += Words.get("NINE_BALL");
+		titleText += Words.get("NINE_BALL");
 		break;
 		case BallGame.BRules.pool:
-		tmp += Words.get("POOL");
+		titleText += Words.get("POOL");
 		break;
 		case BallGame.BRules.snooker:
-		tmp += Words.get("SNOOKER");
+		titleText += Words.get("SNOOKER");
 		break;
 		default:
-		tmp += "?";
+		titleText += "?";
 		break;
 		}
-		tmp += "-";
+		titleText += "-";
 
 		switch (nPlayersInRound) {
 		default:
-		tmp += Words.get("ROUND");
+		titleText += Words.get("ROUND");
 		// The "#1" placeholder in the localized text receives the one-based round number.
-		tmp = tmp.Replace("#1", " " + (tn.iRound + 1));
+		titleText = titleText.Replace("#1", " " + (tn.iRound + 1));
 		break;
 		case 1:
-		tmp += Words.get("FINISHED");
+		titleText += Words.get("FINISHED");
 		break;
 		case 2:
-		tmp += Words.get("FINAL");
+		titleText += Words.get("FINAL");
 		break;
 		case 4:
-		tmp += Words.get("SEMI_FINAL");
+		titleText += Words.get("SEMI_FINAL");
 		break;
 		case 8:
-		tmp += Words.get("QUARTER_FINAL");
+		titleText += Words.get("QUARTER_FINAL");
 		break;
 		}
-		title.text = tmp;
+		title.text = titleText;
 
 		worldRange = new XRange2();
 
