@@ -1384,13 +1384,13 @@ namespace BallGame
 			Vector2 toTarget = targetPos - cuePos;
 			float distance = toTarget.magnitude;
 
-			// Samples 4 aims across ±asin(r/distance) around the mirrored target. If distance is
-			// below one radius, Asin returns NaN.
+			// Samples nTouchShotSteps aims across ±asin(r/distance) around the mirrored target. If
+			// distance is below one radius, Asin returns NaN.
 			float theta = Mathf.Asin (_sim.getBallRadius () / distance);
 			toTarget.Normalize ();
 
-			float scale = 3f;
-			for (int i  = 0; i < 4; i++)
+			float scale = nTouchShotSteps - 1;
+			for (int i  = 0; i < nTouchShotSteps; i++)
 			{
 				float f = i / scale;
 				float adjust = Mathf.Lerp (-theta, theta, f);
