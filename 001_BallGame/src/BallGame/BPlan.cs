@@ -1104,8 +1104,7 @@ namespace BallGame
 		 
 		/// <summary>
 		/// A ball nearer than 2.05 radii to the segment blocks it. The cue ball and _targetBall are
-		/// ignored. Past either end of the
-		/// segment, the distance is taken to that endpoint.
+		/// ignored. Past either end of the segment, the distance is taken to that endpoint.
 		/// </summary>
 		private bool isPathBlocked(Vector2 _start, Vector2 _end, BSim _sim, BSphere _targetBall)
 		{
